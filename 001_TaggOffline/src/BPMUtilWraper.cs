@@ -1,0 +1,64 @@
+using System;
+using System.Text;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace TaggOffline
+{
+    /// <summary>
+    /// Keeps one native BPMUtil handle, created in the constructor and passed to every native call,
+    /// including the two DestroyBPMUtil paths.
+    /// </summary>
+    class BPMUtilWraper
+    {
+        [DllImport("BPMUtil.dll")]
+        static extern private IntPtr CreateBPMUtil();
+
+        [DllImport("BPMUtil.dll")]
+        static extern private IntPtr DestroyBPMUtil(IntPtr bpm);
+
+        [DllImport("BPMUtil.dll")]
+        static extern private float GetBPMValue(IntPtr bpm, string filename);
+
+        [DllImport("BPMUtil.dll")]
+        static extern private StringBuilder GetBPMUtilError(IntPtr bpm);
+
+        private IntPtr bpm = IntPtr.Zero;
+
+        public BPMUtilWraper()
+        {
+            bpm = CreateBPMUtil();
+        }
+
+        ~BPMUtilWraper()
+        {
+            DestroyBPMUtil(bpm);
+        }
+
+        public void DestroyBPMUtil()
+        {
+            DestroyBPMUtil(bpm);
+        }
+
+        public string GetBPMUtilError()
+        {
+            StringBuilder result = GetBPMUtilError(bpm);
+            return result.ToString();
+        }
+
+        public float GetBPMValue(string filename)
+        {
+            // Any managed exception from the native call gives 0, so a failed read and a zero
+            // tempo look the same to callers.
+            try
+            {
+                float result = GetBPMValue(bpm, filename);
+                return result;
+            }
+            catch (Exception ex)
+            {
+                return 0;
+            }
+        }
+    }
+}
