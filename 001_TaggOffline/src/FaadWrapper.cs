@@ -29,7 +29,7 @@ namespace TaggOffline
 		private static extern string GetFaadTitle(IntPtr faad, StringBuilder faadinfo); 
 		
 		[DllImport("faadInfo.dll", CharSet=CharSet.Ansi, CallingConvention=CallingConvention.StdCall)]
-		private static extern StringBuilder GetFaadTrack(IntPtr faad, StringBuilder faadinfo); 
+		private static extern string GetFaadTrack(IntPtr faad, StringBuilder faadinfo); 
 		
 		[DllImport("faadInfo.dll", CharSet=CharSet.Ansi, CallingConvention=CallingConvention.StdCall)]
 		private static extern StringBuilder GetFaadTotalTracks(IntPtr faad, StringBuilder faadinfo);
@@ -53,10 +53,10 @@ namespace TaggOffline
 		private static extern StringBuilder GetFaadiTunes_CDDB_TrackNumber(IntPtr faad, StringBuilder faadinfo); 
 
 		[DllImport("faadInfo.dll", CharSet=CharSet.Ansi, CallingConvention=CallingConvention.StdCall)]
-		private static extern StringBuilder GetFaadGenre(IntPtr faad, StringBuilder faadinfo); 
+		private static extern string GetFaadGenre(IntPtr faad, StringBuilder faadinfo); 
 
 		[DllImport("faadInfo.dll", CharSet=CharSet.Ansi, CallingConvention=CallingConvention.StdCall)]
-		private static extern StringBuilder GetFaadArtist(IntPtr faad, StringBuilder faadinfo); 
+		private static extern string GetFaadArtist(IntPtr faad, StringBuilder faadinfo); 
 		
 		[DllImport("faadInfo.dll")]
 		private static extern float GetFaadDuration(IntPtr faad);

@@ -9,7 +9,6 @@ using System.Resources;
 using System.Reflection;
 using System.Globalization;
 using System.Threading;
-using TaggOffline.BusinessEntity;
 using TaggOffline.BusinessFacade;
 using System.Text.RegularExpressions;
 using TaggOffline.Common;

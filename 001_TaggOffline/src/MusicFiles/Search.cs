@@ -51,9 +51,9 @@ namespace TaggOffline.MusicFiles
                 dr = ds.Tables[0].Select();
                 foreach (DataRow row in dr) // Checking each folder from database and selecting the folder and filing all files from the selected folder
                 {
-                    // Program.stopAnalyzeFlag is true while scanning may continue. A false value
-                    // means the user cancelled, so the loop stops before the next folder.
-                    if (!(Program.stopAnalyzeFlag)) // if user tries to cancel the file scanning
+                    // Program.stopAnalyzeFlag is true when the user cancelled, so the loop stops
+                    // before the next folder.
+                    if (Program.stopAnalyzeFlag) // if user tries to cancel the file scanning
                         break;
 
                     // The "itunesLibrary" row is a marker, not a folder. When iTunes is available
@@ -206,7 +206,7 @@ namespace TaggOffline.MusicFiles
                 // iTunes COM collections are 1-based, so the index runs from 1 to Count inclusive.
                 for (int i = 1; i <= playlistsTrackCount; i++)
                 {
-                    if (Program.stopAnalyzeFlag == false) // if user tries to cancel the file scanning
+                    if (Program.stopAnalyzeFlag == true) // if user tries to cancel the file scanning
                     {
                         break;
                     }
@@ -727,7 +727,7 @@ namespace TaggOffline.MusicFiles
                         // on this pass.
                         if (selected == true)
                         {
-                            if (Program.stopAnalyzeFlag == false) return; // if user tries to cancel the file scanning
+                            if (Program.stopAnalyzeFlag == true) return; // if user tries to cancel the file scanning
 
                             MusicSystem myMusic = new MusicSystem();
                             DataSet ds = myMusic.GetUserSelectedFolders();
@@ -776,7 +776,7 @@ namespace TaggOffline.MusicFiles
                         {
                             // Cancellation is checked before each entry, so a cancelled scan stops
                             // partway through a folder.
-                            if (Program.stopAnalyzeFlag == false) return; // if user tries to cancel the file scanning
+                            if (Program.stopAnalyzeFlag == true) return; // if user tries to cancel the file scanning
 
                             if (fsi is System.IO.FileInfo)
                             {
@@ -821,7 +821,7 @@ namespace TaggOffline.MusicFiles
                             }
 
                         }
-                        if (Program.stopAnalyzeFlag == false) return; // if user tries to cancel the file scanning
+                        if (Program.stopAnalyzeFlag == true) return; // if user tries to cancel the file scanning
                     }
                 }
             }

@@ -2,11 +2,11 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Windows.Forms;
-using ZenneTec.Common;
+using TaggOffline.Common;
 using Finisar.SQLite;
 using System.Configuration;
 
-namespace ZenneTec
+namespace TaggOffline
 {
     class clsVersion
     {
@@ -112,7 +112,7 @@ namespace ZenneTec
 
         private static Int32 GetNewApplicationVersion()
         {
-            ZenneTec.Common.ApiFunctions apiFun = new ZenneTec.Common.ApiFunctions();
+            TaggOffline.Common.ApiFunctions apiFun = new TaggOffline.Common.ApiFunctions();
             string apiAddress = ConfigurationManager.AppSettings["CheckNewVersion"];
             System.Data.DataSet dsVersion = apiFun.GetXML(apiAddress);
 	        if (dsVersion != null && dsVersion.Tables.Count > 0)

@@ -1,10 +1,10 @@
 using System;
 using System.Data;
 using System.Xml;
-using ZenneTec.Common;
+using TaggOffline.Common;
 using System.Configuration;
 
-namespace ZenneTec.Api
+namespace TaggOffline.Api
 {
     /// <summary>
     /// Class to consume web-api request about workout information.
@@ -112,7 +112,7 @@ namespace ZenneTec.Api
             try
             {
                 string api = ConfigurationManager.AppSettings["GetVocalInfo_api"].ToString();
-                ZenneTec.Common.ApiFunctions obAPI = new ApiFunctions();
+                TaggOffline.Common.ApiFunctions obAPI = new ApiFunctions();
                 dataSet = obAPI.GetXML(api);
             }
             catch (Exception ex)
@@ -134,7 +134,7 @@ namespace ZenneTec.Api
             try
             {
                 string api = ConfigurationManager.AppSettings["GetSpecificSongInfo_api"].ToString();
-                ZenneTec.Common.ApiFunctions obAPI = new ApiFunctions();
+                TaggOffline.Common.ApiFunctions obAPI = new ApiFunctions();
                 dataSet = obAPI.GetXML(api);
             }
             catch (Exception ex)
@@ -157,7 +157,7 @@ namespace ZenneTec.Api
             try
             {
                 string api = ConfigurationManager.AppSettings["DeleteUserTagDetectedGenre_api"].ToString();
-                ZenneTec.Common.ApiFunctions obAPI = new ApiFunctions();
+                TaggOffline.Common.ApiFunctions obAPI = new ApiFunctions();
                 dataSet = obAPI.GetXML(api + "?username=" + EncodeQueryValue(userName));
             }
             catch (Exception ex)
@@ -181,7 +181,7 @@ namespace ZenneTec.Api
             try
             {
                 string api = ConfigurationManager.AppSettings["UpdateMP3GenerationStatus_api"].ToString();
-                ZenneTec.Common.ApiFunctions obAPI = new ApiFunctions();
+                TaggOffline.Common.ApiFunctions obAPI = new ApiFunctions();
                 dataSet = obAPI.GetXML(api + "?queue_id=" + EncodeQueryValue(queue_id) + "&status=" + EncodeQueryValue(status));
             }
             catch (Exception ex)
@@ -206,7 +206,7 @@ namespace ZenneTec.Api
             try
             {
                 string api = ConfigurationManager.AppSettings["UpdateTagDetectedGenre_api"].ToString();
-                ZenneTec.Common.ApiFunctions obAPI = new ApiFunctions();
+                TaggOffline.Common.ApiFunctions obAPI = new ApiFunctions();
                 dataSet = obAPI.GetXML(api + "?username=" + EncodeQueryValue(username) + "&genre=" + EncodeQueryValue(genre) + "&count=" + count);
             }
             catch (Exception ex)

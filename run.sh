@@ -1,0 +1,58 @@
+#!/bin/bash
+# Ellelia's commands: install, build, test, start, update, installer (see README.md).
+set -e
+ROOT="$(cd "$(dirname "$0")" && pwd)"
+BIN="$ROOT/bin"
+export MONO_IOMAP=all
+export PATH="$ROOT/stubs/bin:$PATH"
+export ITUNES_LIBRARY="${ITUNES_LIBRARY:-$ROOT/stubs/run/itunes-library.txt}"
+export LASTFM_TAGS="${LASTFM_TAGS:-$ROOT/stubs/data/lastfm-tags.txt}"
+export LASTFMFP_DATA="${LASTFMFP_DATA:-$ROOT/stubs/data/lastfmfp.txt}"
+
+install() {
+    local pkgs="mono-devel xvfb sqlite3 sox libsox-fmt-mp3 ffmpeg mp3gain faad bpm-tools python3-pyftpdlib python3-aiosmtpd openssl ca-certificates-mono"
+    if ! dpkg -s $pkgs >/dev/null 2>&1; then
+        apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $pkgs >/dev/null
+    fi
+    bash "$ROOT/stubs/servers.sh" setup
+}
+
+build() {
+    dotnet build "$ROOT/001_TaggOffline/src/Ellelia.csproj" -nologo -v q
+    dotnet build "$ROOT/002_AutoUpdate/Ellelia-Update.csproj" -nologo -v q
+}
+
+# The Run key exists on every Windows machine but not in a new Mono registry store.
+runkey() {
+    mkdir -p "$HOME/.mono/registry/CurrentUser/software/microsoft/windows/currentversion/run"
+}
+
+display() {
+    if [ -z "$DISPLAY" ]; then
+        export DISPLAY=:99
+        pgrep -f "Xvfb :99" >/dev/null || { Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 & sleep 1; }
+    fi
+}
+
+case "$1" in
+    install) install ;;
+    build) build ;;
+    test)
+        install; build; runkey; display
+        bash "$ROOT/stubs/servers.sh" start
+        trap 'bash "$ROOT/stubs/servers.sh" stop' EXIT
+        dotnet build "$ROOT/tests/Tests.csproj" -nologo -v q
+        cd "$ROOT/tests/bin" && mono xunit.console.exe Tests.dll -parallel none -noshadow
+        ;;
+    start)
+        runkey; display
+        bash "$ROOT/stubs/servers.sh" start
+        cd "$BIN" && mono Ellelia.exe
+        ;;
+    update)
+        runkey; display
+        bash "$ROOT/stubs/servers.sh" start
+        cd "$BIN" && mono Ellelia-Update.exe
+        ;;
+    *) echo "usage: $0 install|build|test|start|update"; exit 2 ;;
+esac
