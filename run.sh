@@ -54,5 +54,21 @@ case "$1" in
         bash "$ROOT/stubs/servers.sh" start
         cd "$BIN" && mono Ellelia-Update.exe
         ;;
-    *) echo "usage: $0 install|build|test|start|update"; exit 2 ;;
+    # Ellelia's installer class run as a setup runs it (examples/InstallHost), e.g.
+    #   install-app InstallLoc=/opt/ellelia/ DESKTOP_SHORTCUT=1 QUICKLAUNCH_SHORTCUT=1 VERSION=1.1.0
+    install-app|uninstall-app|rollback-app)
+        runkey; display
+        [ -f "$BIN/InstallHost.exe" ] || { build; dotnet build "$ROOT/examples/InstallHost/InstallHost.csproj" -nologo -v q; }
+        exe="$BIN/Ellelia.exe"
+        if [ "$1" = install-app ]; then
+            loc=$(printf '%s\n' "${@:2}" | sed -n 's/^InstallLoc=//p')
+            [ -n "$loc" ] || { echo "install-app needs InstallLoc=<folder>/"; exit 2; }
+            # The setup's own steps: copy the files, make HKCU\SOFTWARE\ELLELIA (the installer only opens it).
+            mkdir -p "$loc" "$HOME/.mono/registry/CurrentUser/software/ellelia"
+            cp -r "$BIN/." "$loc" && exe="$loc/Ellelia.exe"
+            bash "$ROOT/stubs/servers.sh" start
+        fi
+        mono "$BIN/InstallHost.exe" "${1%-app}" "$exe" "${@:2}"
+        ;;
+    *) echo "usage: $0 install|build|test|start|update|install-app|uninstall-app|rollback-app"; exit 2 ;;
 esac
