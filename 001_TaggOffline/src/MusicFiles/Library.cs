@@ -666,8 +666,8 @@ namespace TaggOffline.MusicFiles
                                                             Logger.Log("starttime=" + DateTime.Now);
                                                             // A matching tag with a tempo is written to the
                                                             // database right away and added to the main library.
-                                                            // The loop stops after the second such match, so a
-                                                            // row can be saved twice, once for each matched tag.
+                                                            // The loop stops at the first such match, so the row
+                                                            // is saved once.
                                                             SaveData(currdr);
                                                             found = true;
                                                             if (currdr.RowState != DataRowState.Deleted)
@@ -675,8 +675,7 @@ namespace TaggOffline.MusicFiles
                                                             Logger.Log("endtime=" + DateTime.Now);
                                                             en = DateTime.Now;
                                                             Logger.Log("Time Taken=" + (en - st));
-                                                            if (matchedrcd > 1)
-                                                                break;
+                                                            break;
                                                         }
                                                     }
                                                 }

@@ -104,7 +104,7 @@ namespace TaggOffline.MusicFiles
                         if (dirname.Name != "Program Files" && dirname.Name != "WINDOWS" && dirname.Name != "$Recycle.Bin" && dirname.Name != "TEMP" && dirname.Name != "RECYCLER" && dirname.Name != "System Volume Information" && dirname.Name != "FOUND.001" && dirname.Name != "FOUND.000" && dirname.Name != "Recycled")
                         {
                             FSWatcher[fswCounter] = new FileSystemWatcher();
-                            FSWatcher[fswCounter].Path = dirToScan;
+                            FSWatcher[fswCounter].Path = dirname.FullName;
                             FSWatcher[fswCounter].Filter = "*.mp3";
                             FSWatcher[fswCounter].EnableRaisingEvents = true;
                             if (dirToScan == Application.StartupPath + @"\BgSongs\") FSWatcher[fswCounter].IncludeSubdirectories = false; else FSWatcher[fswCounter].IncludeSubdirectories = true;
