@@ -18,7 +18,7 @@ setup)
   [ -f "$run/certs/cert.pem" ] ||
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost \
       -addext subjectAltName=DNS:localhost -keyout "$run/certs/key.pem" -out "$run/certs/cert.pem" 2>/dev/null
-  cert-sync --user "$run/certs/cert.pem"
+  cert-sync --quiet --user "$run/certs/cert.pem"
   "$here/servers/make_media.sh"
   # update folder for Ellelia-Update: CheckNewVersion's filepath (data/version.conf)
   version=$(sed -n 's/^version=//p' "$here/servers/data/version.conf")

@@ -12,6 +12,6 @@ INSERT INTO MusicalGenreTab VALUES ('Rock','pop-rock'), ('Pop','pop-rock'), ('Po
  ('Techno','techno-rave'), ('Trance','techno-rave'), ('Rave','techno-rave'), ('World','world music'), ('Reggae','world music'),
  ('Latin','world music'), ('House','house-electro'), ('Electronic','house-electro'), ('Dance','house-electro'),
  ('Classical','save no use'), ('Country','save no use'), ('Speech','save no use');
-INSERT INTO Workout VALUES ('1','workout_1.mp3');
-INSERT INTO Training VALUES ('1','training_1.mp3');
+INSERT INTO Workout VALUES ('12','12.mp3'), ('21','21.mp3');
+INSERT INTO Training VALUES ('4','4.mp3'), ('5','5.mp3');
 INSERT INTO ApplicationInfo VALUES (1,'1.1.0','','01/01/2026','01/01/2026');

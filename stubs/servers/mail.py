@@ -17,7 +17,7 @@ def conf():
 def authenticator(server, session, envelope, mechanism, auth_data):
     c = conf()
     ok = auth_data.login.decode() == c["username"] and auth_data.password.decode() == c["password"]
-    return AuthResult(success=ok)
+    return AuthResult(success=ok, handled=False)
 
 
 class Saver:

@@ -59,19 +59,12 @@ def genres(u):
 
 
 def workout_xml(w, users):
-    song, voc = "", ""
+    parts = {"song": "", "voc": ""}
     for e in rows("elements.csv"):
-        if e["queue_id"] != w["queue_id"]:
-            continue
-        if e["kind"] == "song":
-            kids = ["startPos", "duration", "effectIn", "effectout", "bpmMin", "bpmMax", "origineforce"]
-        else:
-            kids = ["startPos", "vocid"]
-        body = "".join(el(k, value=e[k]) for k in kids)
-        if e["kind"] == "song":
-            song += el("element", body, place=e["place"])
-        else:
-            voc += el("element", body, place=e["place"])
+        if e["queue_id"] == w["queue_id"]:
+            kids = ("startPos", "duration", "effectIn", "effectout", "bpmMin", "bpmMax", "origineforce") \
+                if e["kind"] == "song" else ("startPos", "vocid")
+            parts[e["kind"]] += el("element", "".join(el(k, value=e[k]) for k in kids), place=e["place"])
     u = next((u for u in users if u["username"] == w["username"]), {"genres": ""})
     # Training_program's title comes first so that its title_Id equals its training_program_Id (0).
     return el("root", "".join([
@@ -80,7 +73,7 @@ def workout_xml(w, users):
         el("workout", id=w["workout_id"]), el("nextworkout", id=w["nextworkout_id"]),
         el("Training_program", texts(w["program_french"], w["program_english"]), id=w["training_program_id"]),
         el("Detail", texts(w["title_french"], w["title_english"]), time=w["time"]),
-        el("song_elements", song), el("voc_elements", voc), genres(u)]))
+        el("song_elements", parts["song"]), el("voc_elements", parts["voc"]), genres(u)]))
 
 
 def pending(match):
