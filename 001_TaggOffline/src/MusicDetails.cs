@@ -274,6 +274,7 @@ namespace TaggOffline
             this.colBPM.HeaderText = "BPM";
             this.colGenre.DataPropertyName = "ElleliaGenre";
             this.colGenre.HeaderText = "Genre";
+            this.dgvMusic.AllowUserToAddRows = false;
             this.dgvMusic.AutoGenerateColumns = false;
             this.dgvMusic.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] { this.colFile, this.colArtist, this.colTitle, this.colBPM, this.colGenre });
             this.dgvMusic.Location = new System.Drawing.Point(12, 94);
@@ -283,6 +284,7 @@ namespace TaggOffline
             // 
             // dgvGenre
             // 
+            this.dgvGenre.AllowUserToAddRows = false;
             this.dgvGenre.Location = new System.Drawing.Point(578, 94);
             this.dgvGenre.Name = "dgvGenre";
             this.dgvGenre.ReadOnly = true;
