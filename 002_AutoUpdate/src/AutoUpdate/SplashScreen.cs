@@ -276,8 +276,6 @@ namespace AutoUpdate
             }
 
             CloseWindow = true;
-            DelAutoUpdate del_s = (DelAutoUpdate)arResult.AsyncState;
-            del_s.EndInvoke(out iExecThread, arResult);
             
 
             return iExecThread;
