@@ -293,6 +293,7 @@ namespace TaggOffline
                               // The acknowledgement carries the GetMsg text and no attachments. If
                               // this send fails, the report has already gone out but false is
                               // returned.
+                              mm.Attachments.Dispose();
                               mm = new MailMessage();
                               mm.From = new MailAddress(from);
                               mm.To.Add(new MailAddress(to));
@@ -318,7 +319,11 @@ namespace TaggOffline
             catch (Exception e)
             {
                 if (mm != null)
+                {
+                    // Mono's MailMessage.Dispose leaves the attachments' files open.
+                    mm.Attachments.Dispose();
                     mm.Dispose();
+                }
                 System.Windows.Forms.MessageBox.Show("Send Mail Error:" + e.Message);
                 return false;
             }

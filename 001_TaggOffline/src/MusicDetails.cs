@@ -99,6 +99,8 @@ namespace TaggOffline
         {
             try
             {
+                // TagReader measures each song through FMOD (Program.system); a workout closes it.
+                new UtilityFunctions().System_Create();
                 oSearch.ScanSelectedFolders();
                 Library oLibrary = new Library();
                 oLibrary.Create(Program._files.ToArray());

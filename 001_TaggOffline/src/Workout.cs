@@ -1275,11 +1275,8 @@ namespace TaggOffline
 				/// and using PadSilence function insert the remaining messsages at the end
 				/// </summary>
 				oSox.Concatenate(vocalFiles);
-				// The padded file is read as "Introtemp.wav" while it was written as
-				// "IntroTemp.wav". This only matches because Windows file names are
-				// case-insensitive.
 				if(padDuration>0)
-					oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + @"Introtemp.wav",tempFolderPath + @"\Vocals\temp\" + @"Intro.wav",padDuration,0);
+					oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + @"IntroTemp.wav",tempFolderPath + @"\Vocals\temp\" + @"Intro.wav",padDuration,0);
 			}
 			/// <summary>
 			/// if the concatenated .wav is genearated, collect the IntroDuration to update do later operations
