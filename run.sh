@@ -22,9 +22,13 @@ build() {
     dotnet build "$ROOT/002_AutoUpdate/Ellelia-Update.csproj" -nologo -v q
 }
 
-# The Run key exists on every Windows machine but not in a new Mono registry store.
+# Keys that exist on every Windows machine but not in a new Mono registry store: the Run key and
+# the processor's name (the support report's system section).
 runkey() {
     mkdir -p "$HOME/.mono/registry/CurrentUser/software/microsoft/windows/currentversion/run"
+    local cpu=/etc/mono/registry/LocalMachine/hardware/description/system/centralprocessor/0
+    [ -f $cpu/values.xml ] || { mkdir -p $cpu && printf '<values>\n<value name="ProcessorNameString"\ntype="string">%s</value>\n</values>\n' \
+        "$(sed -n 's/^model name\s*: //p' /proc/cpuinfo | head -1)" > $cpu/values.xml; }
 }
 
 display() {
@@ -40,7 +44,9 @@ case "$1" in
     test)
         install; build; runkey; display
         bash "$ROOT/stubs/servers.sh" start
-        trap 'bash "$ROOT/stubs/servers.sh" stop' EXIT
+        # The tests log in and choose folders: the user's registry store is put back afterwards.
+        rm -rf /tmp/ellelia-registry && cp -a "$HOME/.mono/registry" /tmp/ellelia-registry
+        trap 'bash "$ROOT/stubs/servers.sh" stop; rm -rf "$HOME/.mono/registry" && mv /tmp/ellelia-registry "$HOME/.mono/registry"' EXIT
         dotnet build "$ROOT/tests/Tests.csproj" -nologo -v q
         cd "$ROOT/tests/bin" && mono xunit.console.exe Tests.dll -parallel none -noshadow
         ;;
