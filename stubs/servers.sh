@@ -28,7 +28,7 @@ setup)
   echo "Ellelia $version: updates arrive through Ellelia-Update." >"$run/ftp/$filepath/Help/Update.txt"
   ;;
 start)
-  mkdir -p "$run/pids" "$run/logs"
+  mkdir -p "$run/pids" "$run/logs" "$run/recorded"
   for s in web ftp mail; do
     [ -f "$run/pids/$s.pid" ] && kill -0 "$(cat "$run/pids/$s.pid")" 2>/dev/null && continue
     $py "$here/servers/$s.py" >"$run/logs/$s.log" 2>&1 &
