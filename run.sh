@@ -4,6 +4,8 @@ set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 BIN="$ROOT/bin"
 export MONO_IOMAP=all
+# Mono runs each FileSystemWatcher on a pool thread for good: more pool threads, or web replies wait.
+export MONO_THREADS_PER_CPU=25
 export PATH="$ROOT/stubs/bin:$PATH"
 export ITUNES_LIBRARY="${ITUNES_LIBRARY:-$ROOT/stubs/run/itunes-library.txt}"
 export LASTFM_TAGS="${LASTFM_TAGS:-$ROOT/stubs/data/lastfm-tags.txt}"

@@ -27,6 +27,8 @@ namespace Tests
             new MyRegistry().Write("AnalyzeItunes", false); // answered before, so MusicalSearch asks nothing
             StartTests.Set("IsLogged", false);
             login.Show(); // as MusicDetails shows it; its Load sets the error text
+            TestSupport.ResetDatabase(); // the support report attaches it
+            File.AppendAllText(Path.Combine(TestSupport.Dir, "log.txt"), "account test\n"); // Main has logged by now
         }
 
         public void Dispose()
@@ -94,7 +96,6 @@ namespace Tests
         public void SupportMessageIsMailedWithLogAndDatabase()
         {
             StartTests.Set("UserName", "runner@example.org");
-            File.AppendAllText(Path.Combine(TestSupport.Dir, "log.txt"), "support test\n");
             string[] before = Mails();
             Assert.Equal("Sent to support", Send("My workout is not generated"));
 
@@ -123,13 +124,17 @@ namespace Tests
                 // mail settings naming a closed port
                 web.Prefixes.Add("http://127.0.0.1:18765/");
                 web.Start();
-                web.BeginGetContext(ar =>
+                AsyncCallback serve = null;
+                serve = ar =>
                 {
-                    HttpListenerResponse r = web.EndGetContext(ar).Response;
+                    HttpListenerResponse r;
+                    try { r = web.EndGetContext(ar).Response; } catch (Exception) { return; }
+                    web.BeginGetContext(serve, null); // the mail settings are asked for twice
                     byte[] xml = Encoding.UTF8.GetBytes("<response><mail><host>localhost</host><username>u</username><password>p</password><port>9</port><from>support@ellelia.example</from></mail></response>");
                     r.OutputStream.Write(xml, 0, xml.Length);
                     r.Close();
-                }, null);
+                };
+                web.BeginGetContext(serve, null);
                 using (new Setting("GetMailDetails_api", "http://127.0.0.1:18765/"))
                     Assert.StartsWith("Send Mail Error:", Send("first"));
             }

@@ -10,6 +10,9 @@ namespace Tests
     /// </summary>
     static class TestSupport
     {
+        // Mono's scheduler may hold a new request until an idle connection's idle time (100 s) ends.
+        static TestSupport() { System.Net.ServicePointManager.MaxServicePointIdleTime = 1000; }
+
         public static string Dir { get { return Application.StartupPath; } }
 
         public static void ResetDatabase()
@@ -22,7 +25,7 @@ namespace Tests
         /// <summary>Runs SQL on the test database with Debian's sqlite3 and returns its output.</summary>
         public static string Sqlite(string sql)
         {
-            ProcessStartInfo info = new ProcessStartInfo("sqlite3", "\"" + Path.Combine(Dir, "TAGOfflineDB.db") + "\"");
+            ProcessStartInfo info = new ProcessStartInfo("sqlite3", "-cmd \".timeout 5000\" \"" + Path.Combine(Dir, "TAGOfflineDB.db") + "\"");
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;

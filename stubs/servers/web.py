@@ -121,6 +121,7 @@ def answer(name, q):
 
 
 class Handler(BaseHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"  # keep-alive, as the programs' web requests expect
     def do_GET(self):
         url = urlsplit(self.path)
         name = os.path.basename(url.path)
@@ -138,7 +139,6 @@ class Handler(BaseHTTPRequestHandler):
         self.send_response(code)
         self.send_header("Content-Type", ctype)
         self.send_header("Content-Length", str(len(data)))
-        self.send_header("Connection", "close")
         self.end_headers()
         self.wfile.write(data)
 
