@@ -1,12 +1,11 @@
 using System;
 using System.Data;
 using System.IO;
-using System.Reflection;
-using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
 using TaggOffline.BusinessFacade;
 using TaggOffline.Common;
+using TaggOffline.DataAccess;
 using TaggOffline.MusicFiles;
 
 namespace TaggOffline
@@ -19,6 +18,8 @@ namespace TaggOffline
     {
         private System.ComponentModel.IContainer components = null;
         private MusicSystem oMusic = new MusicSystem();
+        // Reads the "TaggOffline.MusicDetails" strings.
+        private WorkoutExec oWorkoutExec = new WorkoutExec();
         // Kept for the life of the window, because its FileSystemWatchers follow the folders.
         private Search oSearch = new Search();
         private Thread analyzeThread = null;
@@ -31,12 +32,12 @@ namespace TaggOffline
 
         private void MusicDetails_Load(object sender, EventArgs e)
         {
-            btnLogin.Text = GetValueFromResource("btnLoginText", "Log in");
-            btnMyMusic.Text = GetValueFromResource("btnMyMusicText", "My music");
-            btnStop.Text = GetValueFromResource("btnStopText", "Stop");
-            btnWorkout.Text = GetValueFromResource("btnWorkoutText", "Generate workout");
-            btnWorkoutFolder.Text = GetValueFromResource("btnWorkoutFolderText", "Workout folder");
-            btnSupport.Text = GetValueFromResource("btnSupportText", "Send to support");
+            btnLogin.Text = oWorkoutExec.GetValueFromResource("btnLoginText", "Log in");
+            btnMyMusic.Text = oWorkoutExec.GetValueFromResource("btnMyMusicText", "My music");
+            btnStop.Text = oWorkoutExec.GetValueFromResource("btnStopText", "Stop");
+            btnWorkout.Text = oWorkoutExec.GetValueFromResource("btnWorkoutText", "Generate workout");
+            btnWorkoutFolder.Text = oWorkoutExec.GetValueFromResource("btnWorkoutFolderText", "Workout folder");
+            btnSupport.Text = oWorkoutExec.GetValueFromResource("btnSupportText", "Send to support");
             LoadLibrary();
             timer1.Start();
         }
@@ -90,7 +91,7 @@ namespace TaggOffline
                 analyzeThread = null;
                 LoadLibrary();
             }
-            btnLogin.Text = Program.IsLogged ? GetValueFromResource("btnLogoutText", "Log out") : GetValueFromResource("btnLoginText", "Log in");
+            btnLogin.Text = Program.IsLogged ? oWorkoutExec.GetValueFromResource("btnLogoutText", "Log out") : oWorkoutExec.GetValueFromResource("btnLoginText", "Log in");
             lblStatus.Text = Program.Status + " " + Program.StatusText + " " + Program.FileName;
             lblWorkout.Text = Program.workoutStatus;
         }
@@ -160,26 +161,7 @@ namespace TaggOffline
 
         private void btnSupport_Click(object sender, EventArgs e)
         {
-            ElleliaSupport.SendSupportInfo(txtSupport.Text, GetValueFromResource("msgSupportSent", "Your message has been sent to the Ellelia support."));
-        }
-
-        /// <summary>
-        /// Text from the "TaggOffline.MusicDetails" resources, or the default when it is missing.
-        /// </summary>
-        private string GetValueFromResource(string ResourceName, string DefaultMessage)
-        {
-            string msgString = DefaultMessage;
-            try
-            {
-                ResourceManager rm = new ResourceManager("TaggOffline.MusicDetails", Assembly.GetExecutingAssembly());
-                msgString = rm.GetString(ResourceName);
-                if (msgString == null || msgString == "")
-                    msgString = DefaultMessage;
-            }
-            catch (Exception)
-            {
-            }
-            return msgString;
+            ElleliaSupport.SendSupportInfo(txtSupport.Text, oWorkoutExec.GetValueFromResource("msgSupportSent", "Your message has been sent to the Ellelia support."));
         }
 
         protected override void Dispose(bool disposing)
