@@ -18,6 +18,9 @@ setup)
   [ -f "$run/certs/cert.pem" ] ||
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost \
       -addext subjectAltName=DNS:localhost -keyout "$run/certs/key.pem" -out "$run/certs/cert.pem" 2>/dev/null
+  # Mono's BTLS store names a certificate by its subject: one trusted by an earlier setup has the
+  # same name, and cert-sync would then drop both.
+  rm -f "$HOME/.config/.mono/new-certs/Trust/$(openssl x509 -in "$run/certs/cert.pem" -noout -subject_hash).0"
   cert-sync --quiet --user "$run/certs/cert.pem"
   "$here/servers/make_media.sh"
   # update folder for Ellelia-Update: CheckNewVersion's filepath (data/version.conf)
