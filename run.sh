@@ -50,7 +50,12 @@ case "$1" in
         rm -rf /tmp/ellelia-registry && cp -a "$HOME/.mono/registry" /tmp/ellelia-registry
         trap 'bash "$ROOT/stubs/servers.sh" stop; rm -rf "$HOME/.mono/registry" && mv /tmp/ellelia-registry "$HOME/.mono/registry"' EXIT
         dotnet build "$ROOT/tests/Tests.csproj" -nologo -v q
-        cd "$ROOT/tests/bin" && mono xunit.console.exe Tests.dll -parallel none -noshadow
+        # One process per test class: in one long process Mono's web requests were seen to stall for 100 s.
+        cd "$ROOT/tests/bin" && rc=0
+        for c in $(cd "$ROOT/tests" && ls *Tests.cs | sed 's/\.cs$//'); do
+            mono xunit.console.exe Tests.dll -class "Tests.$c" -parallel none -noshadow || rc=1
+        done
+        exit $rc
         ;;
     start)
         runkey; display
