@@ -108,12 +108,16 @@ namespace Tests
         [Fact]
         public void WatchedFolderFollowsCreateRenameDelete()
         {
+            // In a subfolder of the watched folder; no BPM tag, so the tempo is computed.
+            Directory.CreateDirectory(Path.Combine(dir, "music/sub"));
             Scan();
-            string path = Path.Combine(dir, "music/new.mp3"), renamed = Path.Combine(dir, "music/renamed.mp3");
-            File.Move(Song("new.mp3", "TPE1=New Act", "TCON=Disco", "TBPM=122"), path);
-            Assert.Equal(path + "|funk-disco-soul", Poll("select FilePath, ElleliaGenre from MusicFiles", path + "|funk-disco-soul"));
-            File.Move(path, renamed);
-            Assert.Equal(renamed, Poll("select FilePath from MusicFiles", renamed));
+            string path = Path.Combine(dir, "music/sub/new.mp3"), renamed = Path.Combine(dir, "music/sub/renamed.mp3");
+            File.Move(Song("new.mp3", "TPE1=New Act", "TCON=Disco"), path);
+            string added = path + "|funk-disco-soul|1";
+            Assert.Equal(added, Poll("select FilePath, ElleliaGenre, cast(BPM as real) between 120 and 130 from MusicFiles", added));
+            // Mono's File.Move links and unlinks (created, deleted); mv renames.
+            Process.Start("mv", "\"" + path + "\" \"" + renamed + "\"").WaitForExit();
+            Assert.Equal("renamed.mp3|" + renamed, Poll("select FileName, FilePath from MusicFiles", "renamed.mp3|" + renamed));
             File.Delete(renamed);
             Assert.Equal("0", Poll("select count(*) from MusicFiles", "0"));
         }

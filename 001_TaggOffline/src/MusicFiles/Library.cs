@@ -188,6 +188,7 @@ namespace TaggOffline.MusicFiles
                                 Logger.Log("FileName = " + fileStream.FilePath + " \n");
                                 st = DateTime.Now;
                                 float bpm = 0;
+                                if (BPMUti == null){BPMUti = new BPMUtilWraper();}
                                 // The .m4a files are decoded to a .wav file beside the source,
                                 // which is analysed and then deleted. If decoding fails, bpm stays
                                 // 0.

@@ -292,7 +292,7 @@ namespace TaggOffline.MusicFiles
                 // path's entry is then removed through DeleteMusicFiles.
                 foreach (DataRow row in dr)
                 {
-                    row["FileName"] = e.Name;
+                    row["FileName"] = Path.GetFileName(e.FullPath);
                     row["FilePath"] = e.FullPath.Replace("\\\\", "\\");
                     oMusic.UpdateMusicData(row);
                 }
