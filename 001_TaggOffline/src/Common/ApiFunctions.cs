@@ -126,9 +126,10 @@ namespace TaggOffline.Common
             }
             catch (Exception e)
             {
+                dtSet = null;
             }
-            // On a parse error this returns an empty or partly filled DataSet rather than null,
-            // and a null input also ends up here.
+            // On a parse error, or a null input, this returns null, as GetXML does on a failed
+            // request, so a partly filled DataSet is never taken as a valid reply.
             return dtSet;
         }
     }

@@ -23,9 +23,7 @@ namespace TaggOffline.Common
                 string FilterArgument = "vol 2.5 amplitude 0.02";
                 objProcess = new Process();
                 objProcess.StartInfo.FileName = "sox.exe";
-                // The closing quote of the input path is preceded by a space, so sox receives the
-                // input name with a trailing blank.
-                objProcess.StartInfo.Arguments = " \"" + InputFile + " \" \"" + OutputFile + "\" " + FilterArgument;
+                objProcess.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + FilterArgument;
                 objProcess.StartInfo.UseShellExecute = false;
                 objProcess.EnableRaisingEvents = false;
                 objProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -48,6 +46,7 @@ namespace TaggOffline.Common
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -150,7 +149,7 @@ namespace TaggOffline.Common
                 objProcess.StartInfo.FileName = "ffmpeg.exe";
                 // Sets the bitrate and overwrites any existing output because of -y. -v 0 silences
                 // console output, which is not read here anyway.
-                objProcess.StartInfo.Arguments = FilterArgument + " \"" + InputFile + "\" -ab 128 \"" + OutputFile + "\"";
+                objProcess.StartInfo.Arguments = FilterArgument + " \"" + InputFile + "\" -ab 128k \"" + OutputFile + "\"";
                 objProcess.StartInfo.UseShellExecute = false;
                 objProcess.EnableRaisingEvents = false;
                 objProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -308,7 +307,7 @@ namespace TaggOffline.Common
             {
                 objProcess = new Process();
                 // sox pad inserts Length seconds of silence at Position seconds into the audio.
-                string FilterArgument = "pad "+Length+" "+Position;
+                string FilterArgument = "pad "+Length+"@"+Position;
                 objProcess.StartInfo.FileName = "sox.exe";
                 objProcess.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + FilterArgument ;
                 objProcess.StartInfo.UseShellExecute = false;

@@ -13,8 +13,9 @@ using System.Windows.Forms;
 namespace TaggOffline.Common
 {
     /// <summary>
-    /// Builds tag tables for the grid from ID3 tags (MP3) or FaadWrapper (M4A); every public method
-    /// swallows its own exceptions, so failures show up only as missing or partial data.
+    /// Builds tag tables for the grid from ID3 tags (MP3) or FaadWrapper (M4A); the reading methods
+    /// swallow their own exceptions, so failures show up only as missing or partial data, while
+    /// the Update methods pass a failure (such as a failed save) on to the caller.
     /// </summary>
     public class TagReader
     {
@@ -128,8 +129,8 @@ namespace TaggOffline.Common
                     FaadWrapper ft1;
                     ft1 = new FaadWrapper();
                     int i;
-                    // The return value of this first call is unused; it is called before the
-                    // getters below are used.
+                    // This call reads the file once for the getters below; its return value is
+                    // the tempo tag (0 when there is none), which fills the BPM column.
                     i = ft1.GetFaadEntryInfo(fileStream.FilePath);
                     // Each M4A field is read in its own try so one failing getter leaves that
                     // column empty without losing the rest of the row.
@@ -167,9 +168,9 @@ namespace TaggOffline.Common
                     }
                     try
                     {
-                        // BPM is filled from GetFaadEntryInfo, the same call made above, not from
-                        // a tempo getter.
-                        objetDataRow["BPM"] = ft1.GetFaadEntryInfo(fileStream.FilePath);
+                        // BPM is the tempo returned by the GetFaadEntryInfo call above, so the
+                        // file is not parsed again.
+                        objetDataRow["BPM"] = i;
                     }
                     catch (Exception ex)
                     {
@@ -310,7 +311,7 @@ namespace TaggOffline.Common
                     Filestream.ID3v2Info.TextFrames.Add(objetTextFrame1);
                     Filestream.ID3v2Info.Save();
                 }
-            }catch(Exception ex){}
+            }catch(Exception){throw;}
         }
         public void UpdateArtist(string type, ID3.MP3ID3TAG.ID3Info Filestream, string Artist)
         {
@@ -324,13 +325,12 @@ namespace TaggOffline.Common
                     TextFrame objetTextFrame1 = new TextFrame("TPE1", ID3.MP3ID3TAG.FrameFlags.NA, Artist, enc, 2);
                     Filestream.ID3v2Info.TextFrames.Add(objetTextFrame1);
                     Filestream.ID3v2Info.Save();
-                    // The ID3v1 artist is overwritten with "Ellelia" whatever Artist was passed;
-                    // GetTagInfo falls back to this value when TPE1 is empty.
-                    Filestream.ID3v1Info.Artist = "Ellelia";
+                    // GetTagInfo falls back to the ID3v1 artist when TPE1 is empty.
+                    Filestream.ID3v1Info.Artist = Artist;
                     Filestream.ID3v1Info.Save();
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception) { throw; }
         }
         public void UpdateAlbum(string type, ID3.MP3ID3TAG.ID3Info Filestream, string Album)
         {
@@ -346,7 +346,7 @@ namespace TaggOffline.Common
                     Filestream.ID3v2Info.Save();
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception) { throw; }
         }
         public void UpdateTitle(string type, ID3.MP3ID3TAG.ID3Info Filestream, string Title)
         {
@@ -368,7 +368,7 @@ namespace TaggOffline.Common
                     }
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception) { throw; }
         }
     }
 }

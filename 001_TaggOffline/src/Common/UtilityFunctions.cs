@@ -112,7 +112,7 @@ namespace TaggOffline.Common
             {
                 //If not by COM Invocation, try to check the value of Registry Key
                 string reg = @"HKEY_LOCAL_MACHINE\SOFTWARE\Apple Computer, Inc.\iTunes";                
-                string path_itunes = Microsoft.Win32.Registry.GetValue(reg, "ProgramFolder", "").ToString();
+                string path_itunes = Convert.ToString(Microsoft.Win32.Registry.GetValue(reg, "ProgramFolder", ""));
                 return !string.IsNullOrEmpty(path_itunes);
             }
         }
@@ -271,7 +271,7 @@ namespace TaggOffline.Common
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.RedirectStandardOutput = true;
-                process.StartInfo.RedirectStandardError = true;
+                process.StartInfo.RedirectStandardError = false;
                 process.Start();
                 // Standard output is read to the end before Close, so the whole XML is in hand
                 // before the process is released.
@@ -617,6 +617,8 @@ namespace TaggOffline.Common
         {
             StringBuilder fileLists = new StringBuilder();
             FtpWebRequest tfp = null;
+            WebResponse response = null;
+            StreamReader reader = null;
             // With DownloadPackFlag off, the method returns an array holding one empty string, not
             // null. Null is returned only after a WebException.
             if (!Program.DownloadPackFlag)
@@ -635,8 +637,8 @@ namespace TaggOffline.Common
                 tfp.UsePassive = true;
                 tfp.Credentials = new NetworkCredential("<ftp-user>", "<ftp-password>");
                 tfp.Method = WebRequestMethods.Ftp.ListDirectory;
-                WebResponse response = tfp.GetResponse();
-                StreamReader reader = new StreamReader(response.GetResponseStream());
+                response = tfp.GetResponse();
+                reader = new StreamReader(response.GetResponseStream());
                 string line = reader.ReadLine();
                 while (line != null)
                 {
@@ -644,10 +646,10 @@ namespace TaggOffline.Common
                     fileLists.Append("\n");
                     line = reader.ReadLine();
                 }
-                // Drops the last newline so Split does not add an empty last entry. On an empty
-                // listing LastIndexOf gives -1, and Remove throws ArgumentOutOfRangeException.
-                // That exception is not a WebException and leaves the method.
-                fileLists.Remove(fileLists.ToString().LastIndexOf('\n'), 1);
+                // Drops the last newline so Split does not add an empty last entry. An empty
+                // listing has none and comes back as one empty string.
+                if (fileLists.Length > 0)
+                    fileLists.Remove(fileLists.ToString().LastIndexOf('\n'), 1);
                 reader.Close();
                 response.Close();
                 try
@@ -666,6 +668,14 @@ namespace TaggOffline.Common
                 String status = ex.Response != null ? ((FtpWebResponse)ex.Response).StatusDescription : null;
                 return null;
             }
+            finally
+            {
+                // The listing connection is released on every path, also when reading fails.
+                if (reader != null)
+                    reader.Close();
+                if (response != null)
+                    response.Close();
+            }
         }
 
         /// <summary>
@@ -677,6 +687,7 @@ namespace TaggOffline.Common
         {
             FtpWebResponse response = null;
             Stream strResponse = null;
+            FileStream fs = null;
             try
             {
                 // Clearing DownloadPackFlag stops a download before it starts, and the loop below
@@ -691,9 +702,10 @@ namespace TaggOffline.Common
                 reqFTP.KeepAlive = false;
                 response = (FtpWebResponse)reqFTP.GetResponse();
                 strResponse = response.GetResponseStream();
-                // FileMode.Create overwrites any existing file at the local path. Stopping
-                // mid-transfer leaves a partial file there.
-                FileStream fs = new FileStream(CompleteLocalPath, FileMode.Create);
+                // FileMode.Create overwrites any existing file at the local path. A transfer that
+                // is stopped or fails is closed and its partial file deleted in finally, because
+                // callers take an existing file as downloaded.
+                fs = new FileStream(CompleteLocalPath, FileMode.Create);
                 // 2048-byte blocks are copied until Read returns 0 at end of stream.
                 long totalLength = response.ContentLength;
                 int buffSize = 1024 * 2;
@@ -709,6 +721,7 @@ namespace TaggOffline.Common
                 }
                 strResponse.Close();
                 fs.Close();
+                fs = null;
                 response.Close();
             }
             catch (Exception e)
@@ -730,6 +743,11 @@ namespace TaggOffline.Common
                     strResponse.Close();
                     strResponse.Dispose();
                 }
+                if (fs != null)
+                {
+                    fs.Close();
+                    File.Delete(CompleteLocalPath);
+                }
             }
         }
         #endregion
@@ -742,10 +760,12 @@ namespace TaggOffline.Common
             string mysubstr = "";
             string newstr = "";
 
-            // The result depends only on the empty mysubstr, not on strToChk. IndexOf on "" gives
-            // -1, so stage stays false and "" is returned.
+            // Doubles the first backslash of strToChk when it is not the first character, for
+            // example "a\b\c" gives "a\\b\c"; otherwise "" is returned.
             if (strToChk != "")
             {
+                mysubstr = strToChk;
+                sIndx = strToChk.Length;
                 indx = mysubstr.IndexOf("\\");
                 if (indx > 0)
                 {
@@ -818,9 +838,9 @@ namespace TaggOffline.Common
         {
             if (reqFTP != null)
             {
-                // Abort cancels the request held in reqFTP by DownloadFileUsingFTP.
+                // Abort cancels the request held in reqFTP by DownloadFileUsingFTP and closes its
+                // response; asking for the response after the abort would throw.
                 reqFTP.Abort();
-                reqFTP.GetResponse().Close();
             }
         }
 
