@@ -262,9 +262,13 @@ namespace TaggOffline
                               // are overwritten on every send.
                               if (!System.IO.Directory.Exists(System.Windows.Forms.Application.StartupPath + @"\Support"))
                                   System.IO.Directory.CreateDirectory(System.Windows.Forms.Application.StartupPath + @"\Support");
-                              System.IO.File.Copy(startup + @"\log.txt", startup + @"\Support\log.txt", true);
+                              // Only files that exist are copied, so a missing one is left out
+                              // instead of failing the send.
+                              if (System.IO.File.Exists(startup + @"\log.txt"))
+                                  System.IO.File.Copy(startup + @"\log.txt", startup + @"\Support\log.txt", true);
 
-                              System.IO.File.Copy(startup + @"\TAGOfflineDB.db", startup + @"\Support\TAGOfflineDB.db", true);
+                              if (System.IO.File.Exists(startup + @"\TAGOfflineDB.db"))
+                                  System.IO.File.Copy(startup + @"\TAGOfflineDB.db", startup + @"\Support\TAGOfflineDB.db", true);
 
                               if (System.IO.File.Exists(startup + @"\log.txt"))
                               {
@@ -309,6 +313,7 @@ namespace TaggOffline
                               smtpClient.Send(mm);
 
                               mm.Dispose();
+                              smtpClient.Dispose();
 
                               return true;
                           }

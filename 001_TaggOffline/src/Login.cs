@@ -184,6 +184,8 @@ namespace TaggOffline
 			catch(Exception ex)
 			{
 				TaggOffline.Logger.Log  (ex.Message );				
+				// An unreadable reply is shown as it is, not as wrong credentials alone.
+				System.Windows.Forms.MessageBox.Show(ex.Message,"Ellelia");
 			}     
 			return false;
 		}

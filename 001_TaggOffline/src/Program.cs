@@ -154,7 +154,7 @@ namespace TaggOffline
             }
             catch (Exception ex)
             {
-
+                Logger.Log(ex.Message);
 
             }
         }
@@ -345,7 +345,7 @@ namespace TaggOffline
                 // untouched.
                 autoStart = myRegistry.Read("AutoStart") != null ? Convert.ToBoolean(myRegistry.Read("AutoStart").ToString()) : true;
 
-                if (!autoStart)
+                if (autoStart)
                 {
 
                     RegistryKey regkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);

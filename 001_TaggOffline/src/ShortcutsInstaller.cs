@@ -272,11 +272,10 @@ namespace TaggOffline
             base.Uninstall(savedState);
 
             // Order matters: the install path is read from the registry before ClearRegistry
-            // removes it. The process is only killed after its files have been deleted, so locked
-            // files may survive.
+            // removes it. The process is killed before its files are deleted, so none stay locked.
             DeleteShortcuts();
-            DeleteInstallCreatedFiles();
             KillProcess();
+            DeleteInstallCreatedFiles();
             ClearRegistry();
 
         }
@@ -311,12 +310,12 @@ namespace TaggOffline
                 {
                     Process[] TransProc = Process.GetProcessesByName("Ellelia");
 
-                    if (TransProc.Length > 0)
+                    // Every matching process is killed.
+                    foreach (Process proc in TransProc)
                     {
-                        // Only the first matching process is killed.
-                        TransProc[0].Kill();
-                        TransProc[0].Close();
-                        TransProc[0].Dispose();
+                        proc.Kill();
+                        proc.Close();
+                        proc.Dispose();
                     }
                 }
                 catch (Exception ex)
@@ -348,6 +347,7 @@ namespace TaggOffline
                     HKCU.SetValue(@"Version", versionNo);
                     HKCU.SetValue(@"InstallDate", DateTime.Now.ToString());
                     HKCU.SetValue(@"InstallLoc", Context.Parameters["InstallLoc"]);
+                    HKCU.Close();
                 }
             }
             catch (Exception ex)

@@ -376,6 +376,9 @@ namespace TaggOffline
 			if (Program.UserType != "3")
 			{
 				Common.TagReader tr = new Common.TagReader();
+				// VocalType "1" writes the mp3 with a "_no_comments" suffix; the lookups below use the
+				// name actually written.
+				string mp3Name = Program.workoutName.Replace(":", " ") + (Program.VocalType == "1" ? "_no_comments" : "") + ".mp3";
 				string msgMp3ConvStr = GetValueFromResource("msgMp3conversion", "MP3 conversion in progress..");
 				Program.workoutStatus = msgMp3ConvStr;
 				try
@@ -389,12 +392,11 @@ namespace TaggOffline
 				startTime = DateTime.Now;
 				try
 				{
-					// This returns only when the user is both logged out and idle, unlike the "or"
-					// checks used by the other stages.
-					if (!Program.IsLogged && Program.workoutIdleFlag)
+					// A logout or cancel stops the run here, as in the other stages.
+					if (!Program.IsLogged || Program.workoutIdleFlag)
 						return;
-					// VocalType "1" gets a "_no_comments" suffix. The existence checks below look
-					// only for the name without the suffix.
+					// VocalType "1" gets a "_no_comments" suffix, which mp3Name carries for the
+					// existence checks below.
 					if (Program.VocalType == "1")
 						oSox.ConvertToMp3(tempFolderPath + @"\workout\" + Program.workoutName.Replace(":", " ") + ".wav", MP3PATH + @"\" + Program.workoutName.Replace(":", " ") + "_no_comments.mp3");
 					else
@@ -403,7 +405,7 @@ namespace TaggOffline
 					// If the mp3 is not found in the chosen folder, the folder is replaced by the
 					// default one under the user's documents and the conversion is run again.
 					// MP3PATH stays changed for the tagging and iTunes steps.
-					if (!File.Exists(MP3PATH + @"\" + Program.workoutName.Replace(":", " ") + ".mp3"))
+					if (!File.Exists(MP3PATH + @"\" + mp3Name))
 					{
 						MP3PATH = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Seance_Ellelia";
 						if (!Directory.Exists(MP3PATH))
@@ -436,11 +438,11 @@ namespace TaggOffline
 					File.Delete(tempFolderPath + @"\workout\" + Program.workoutName.Replace(":", " ") + ".wav");
 				try
 				{
-					if (File.Exists(MP3PATH + @"\" + Program.workoutName.Replace(":", " ") + ".mp3"))
+					if (File.Exists(MP3PATH + @"\" + mp3Name))
 					{
-						// Tags are written only when the plain-named mp3 exists, so the artist,
-						// title and album fields are always filled together.
-						id3Info = new ID3.MP3ID3TAG.ID3Info(MP3PATH + @"\" + Program.workoutName.Replace(":", " ") + ".mp3", true);
+						// Tags are written only when the mp3 exists, so the artist, title and
+						// album fields are always filled together.
+						id3Info = new ID3.MP3ID3TAG.ID3Info(MP3PATH + @"\" + mp3Name, true);
 						tr.UpdateArtist(".mp3", id3Info, "Ellelia");
 						tr.UpdateTitle(".mp3", id3Info, Program.workoutTitle);
 						Program.workoutAlbum = Program.workoutAlbum.Replace("°", "");
@@ -454,13 +456,13 @@ namespace TaggOffline
 				}
 				string msgMp3GenerationStr = GetValueFromResource("msgMp3GenerationCompleted", "Workout MP3 generation is completed.");
 				Program.workoutStatus = msgMp3GenerationStr;
-				// The page flag and the idle flag are set before the server update. The idle flag
-				// being true makes the condition just below false.
+				// The page flag and the idle flag are set before the server update, so the usage
+				// update below depends only on the login.
 				Program.showWorkoutPage = "true";
 				Program.workoutIdleFlag = true;
 				try
 				{
-					if (File.Exists(MP3PATH + @"\" + Program.workoutName.Replace(":", " ") + ".mp3"))
+					if (File.Exists(MP3PATH + @"\" + mp3Name))
 					{
 
 						Logger.Log("\n ************** Updating MP3 generation status.*********:\n");
@@ -469,7 +471,7 @@ namespace TaggOffline
 						workout.UpdateMP3GenerationStatus(Program.queue_id, "3");
 						workout.UpdateMP3GenerationStatus(Program.queue_id, "3");
 						Logger.Log("\n ************** Updated MP3 generation status.*********:\n");
-						if (Program.IsLogged && !Program.workoutIdleFlag)
+						if (Program.IsLogged)
 						{
 							Logger.Log("\n ************** Updating Unselected Song Usage Status.*********:\n");
 							oMusic.UpdateUnselectedSongUsageStatus();
@@ -478,8 +480,8 @@ namespace TaggOffline
 					}
 					else
 					{
-						// Without the plain-named mp3 no server status is sent, and the method
-						// returns after the message.
+						// Without the mp3 no server status is sent, and the method returns after
+						// the message.
 						string msgWrkoutGenFailedStr = GetValueFromResource("msgGenerationFailed", "workout generation failed.");
 						System.Windows.Forms.MessageBox.Show(msgWrkoutGenFailedStr, "Ellelia");
 						return;
@@ -508,9 +510,9 @@ namespace TaggOffline
 						if (result == DialogResult.Yes)
 						{
 							iTunesLib.IITLibraryPlaylist playlist = objiTunesApp.LibraryPlaylist;
-							// The file added to iTunes is the plain .mp3 name, not the
-							// "_no_comments" variant.
-							playlist.AddFile(MP3PATH + @"\" + Program.workoutName.Replace(":", " ") + ".mp3");
+							// The file added to iTunes is the mp3 as written, "_no_comments"
+							// suffix included for VocalType "1".
+							playlist.AddFile(MP3PATH + @"\" + mp3Name);
 						}
 						else
 						{
@@ -1958,8 +1960,15 @@ namespace TaggOffline
 					/// </summary>
 					if(File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBg.wav"))
 						File.Delete(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBg.wav");
+					// A song whose conversion failed is dropped from the list and another random
+					// song is tried; once none is left the intro ends.
 					if(!File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgSR.wav"))
+					{
+						al.Remove(requiredFile);
+						if(al.Count < 1)
+							break;
 						continue;
+					}
 					/// <summary>
 					/// The final intoBg file in wav format with required sampling rate
 					/// </summary>
@@ -2167,8 +2176,8 @@ namespace TaggOffline
 			{
 			}
 			string Opt="";
-			// Each pass adds one random ambient song. The loop ends only once 60 s are filled, and
-			// a song that fails conversion is retried with another random pick.
+			// Each pass adds one random ambient song. The loop ends once 60 s are filled, and a
+			// song that fails conversion is retried with another random pick while any is left.
 			while (outroDur > 0)
 			{
 				requiredFile=GetRandomFileFromDir("\\SpecificSongs\\Ambiant\\");
@@ -2186,10 +2195,15 @@ namespace TaggOffline
 
 						if(File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBg.wav"))
 							File.Delete(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBg.wav");
-						// A song whose conversion failed is skipped without reducing outroDur, so
-						// another random song is tried.
+						// A song whose conversion failed is dropped from the list without reducing
+						// outroDur, so another random song is tried; once none is left the outro ends.
 						if(!File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav"))
+						{
+							al.Remove(requiredFile);
+							if(al.Count < 1)
+								break;
 							continue;
+						}
 						if(File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav"))
 						{
 							Opt=Opt+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav\"";
@@ -2548,9 +2562,10 @@ namespace TaggOffline
 				duration = 0;
 				GenerateBgSongs(rowsBg);
 				// The method calls itself until the element's duration is filled. The stopping
-				// cases are: the time is used up, a trim is rejected (which sets bgTotDuration to
-				// 0), or every song was used whole. Each pass marks its rows as selected, so later
-				// passes move on to other songs or wider fallbacks.
+				// cases are: the time is used up, a trim is rejected, a specific-song pass places
+				// nothing or a logout abandons the element (each sets bgTotDuration to 0), or every
+				// song was used whole. Each pass marks its rows as selected, so later passes move on
+				// to other songs or wider fallbacks.
 				if (bgTotDuration > 0)
 				{
 					GetBgSongsFromDB(genre);
@@ -2582,6 +2597,7 @@ namespace TaggOffline
 			if(selectSpecificFlag)
 			{
 				selectSpecificFlag=false;
+				int remaining=bgTotDuration;
 				string downloadsongpath="";
 				if(ConfigurationManager.AppSettings["Download_SpecificSong_Path"] != null)
 					downloadsongpath=ConfigurationManager.AppSettings["Download_SpecificSong_Path"].ToString();
@@ -2847,6 +2863,10 @@ namespace TaggOffline
 						break;
 					}
 				}
+				// A folder with no usable song places nothing; the element then ends as after a
+				// rejected trim, else GetBgSongsFromDB would repeat this pass without end.
+				if(bgTotDuration == remaining)
+					bgTotDuration=0;
 			}
 			else
 			{
@@ -2867,6 +2887,7 @@ namespace TaggOffline
 							Logger.Log("\n Error in deleting the file from the temp folder - Bgsongs-temp :\n");
 							Logger.Log("\n ********************Error***************************\n\n");
 						}
+						bgTotDuration=0;
 						return;
 					}
 

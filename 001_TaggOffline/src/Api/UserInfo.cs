@@ -61,9 +61,8 @@ namespace TaggOffline.Api
       {
         return false;        
       }
-      // Indexes the table by name, so a reply whose first table is not called "root" makes this
-      // lookup return null and the Select call throws.
-      if(ds.Tables["root"].Select("result=1").Length>0)
+      // Indexes the table by name, so a reply without a "root" table gives false.
+      if(ds.Tables["root"]!=null && ds.Tables["root"].Select("result=1").Length>0)
       {
 				return true;
       }

@@ -205,8 +205,17 @@ namespace TaggOffline.Pages
                     {
                         string SongPath = LinkPath + DirName;
                         // This counts every file in every song folder, so the total covers both
-                        // packs before downloading begins.
-                        this.filesCount += objUtil.GetFileList(SongPath).Length;
+                        // packs before downloading begins. A folder whose listing fails or is null
+                        // counts as empty, so the vocal pack below still downloads.
+                        try
+                        {
+                            string[] SongFiles = objUtil.GetFileList(SongPath);
+                            if (SongFiles != null)
+                                this.filesCount += SongFiles.Length;
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 }
                 // The maximum is set only after both lists have been counted and before any
@@ -270,6 +279,9 @@ namespace TaggOffline.Pages
                         string SongPath = LinkPath + DirName;
                         string strFolderName = DirName;
                         string[] ListOfFilesInDir = objUtil.GetFileList(SongPath);
+                        // A folder whose listing is null was counted as empty and is skipped.
+                        if (ListOfFilesInDir == null)
+                            continue;
                         foreach (string FileName in ListOfFilesInDir)
                         {
                             try

@@ -63,20 +63,26 @@ namespace TaggOffline
             DateTime dtAppDate = Convert.ToDateTime("01/01/1900");
             SetConnection();
             sql_con.Open();
-            sql_cmd = sql_con.CreateCommand();
-
-            sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
-
-            using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
+            // The connection is closed even when the query or the reader throws.
+            try
             {
-                if (reader.Read())
+                sql_cmd = sql_con.CreateCommand();
+
+                sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
+
+                using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
                 {
-                    if (Int32.TryParse(reader["VersionNo"].ToString(), out CurrentVersion))
-                    { }
+                    if (reader.Read())
+                    {
+                        if (Int32.TryParse(reader["VersionNo"].ToString(), out CurrentVersion))
+                        { }
+                    }
                 }
             }
-            
-            sql_con.Close();
+            finally
+            {
+                sql_con.Close();
+            }
             return CurrentVersion;
         }
 
@@ -88,20 +94,26 @@ namespace TaggOffline
             DateTime dtAppDate = Convert.ToDateTime("01/01/1900");
             SetConnection();
             sql_con.Open();
-            sql_cmd = sql_con.CreateCommand();
-
-            sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
-
-            using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
+            // The connection is closed even when the query or the reader throws.
+            try
             {
-                if (reader.Read())
-                {
-                    CurrentVersion = reader["CurrentVersion"].ToString();
+                sql_cmd = sql_con.CreateCommand();
 
+                sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
+
+                using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
+                {
+                    if (reader.Read())
+                    {
+                        CurrentVersion = reader["CurrentVersion"].ToString();
+
+                    }
                 }
             }
-            
-            sql_con.Close();
+            finally
+            {
+                sql_con.Close();
+            }
             return CurrentVersion;
         }
 

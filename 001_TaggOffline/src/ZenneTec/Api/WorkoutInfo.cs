@@ -164,7 +164,8 @@ namespace TaggOffline.Api
             {
                 Logger.Log(ex.Message);
             }
-            return true;
+            // A failed request or an unreadable reply is reported as a failure.
+            return dataSet != null && dataSet.Tables.Count > 0;
         }
         #endregion
 
@@ -188,7 +189,8 @@ namespace TaggOffline.Api
             {
                 Logger.Log(ex.Message);
             }
-            return true;
+            // A failed request or an unreadable reply is reported as a failure.
+            return dataSet != null && dataSet.Tables.Count > 0;
         }
         #endregion
 
@@ -213,7 +215,8 @@ namespace TaggOffline.Api
             {
                 Logger.Log(ex.Message);
             }
-            return true;
+            // A failed request or an unreadable reply is reported as a failure.
+            return dataSet != null && dataSet.Tables.Count > 0;
         }
         #endregion
 
