@@ -63,26 +63,20 @@ namespace TaggOffline
             DateTime dtAppDate = Convert.ToDateTime("01/01/1900");
             SetConnection();
             sql_con.Open();
-            // The connection is closed even when the query or the reader throws.
-            try
+            sql_cmd = sql_con.CreateCommand();
+
+            sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
+
+            using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
             {
-                sql_cmd = sql_con.CreateCommand();
-
-                sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
-
-                using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
+                if (reader.Read())
                 {
-                    if (reader.Read())
-                    {
-                        if (Int32.TryParse(reader["VersionNo"].ToString(), out CurrentVersion))
-                        { }
-                    }
+                    if (Int32.TryParse(reader["VersionNo"].ToString(), out CurrentVersion))
+                    { }
                 }
             }
-            finally
-            {
-                sql_con.Close();
-            }
+            
+            sql_con.Close();
             return CurrentVersion;
         }
 
@@ -94,26 +88,20 @@ namespace TaggOffline
             DateTime dtAppDate = Convert.ToDateTime("01/01/1900");
             SetConnection();
             sql_con.Open();
-            // The connection is closed even when the query or the reader throws.
-            try
+            sql_cmd = sql_con.CreateCommand();
+
+            sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
+
+            using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
             {
-                sql_cmd = sql_con.CreateCommand();
-
-                sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
-
-                using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
+                if (reader.Read())
                 {
-                    if (reader.Read())
-                    {
-                        CurrentVersion = reader["CurrentVersion"].ToString();
+                    CurrentVersion = reader["CurrentVersion"].ToString();
 
-                    }
                 }
             }
-            finally
-            {
-                sql_con.Close();
-            }
+            
+            sql_con.Close();
             return CurrentVersion;
         }
 
