@@ -6,8 +6,8 @@ using System.Windows.Forms;
 namespace TaggOffline
 {
     /// <summary>
-    /// Keeps one native BPMUtil handle, created in the constructor and passed to every native call,
-    /// including the two DestroyBPMUtil paths.
+    /// Keeps one native BPMUtil handle, created in the constructor and passed to every native call.
+    /// It is destroyed once: by DestroyBPMUtil, or else by the finalizer.
     /// </summary>
     class BPMUtilWraper
     {
@@ -21,7 +21,7 @@ namespace TaggOffline
         static extern private float GetBPMValue(IntPtr bpm, string filename);
 
         [DllImport("BPMUtil.dll")]
-        static extern private StringBuilder GetBPMUtilError(IntPtr bpm);
+        static extern private IntPtr GetBPMUtilError(IntPtr bpm);
 
         private IntPtr bpm = IntPtr.Zero;
 
@@ -38,12 +38,14 @@ namespace TaggOffline
         public void DestroyBPMUtil()
         {
             DestroyBPMUtil(bpm);
+            bpm = IntPtr.Zero;
+            GC.SuppressFinalize(this);
         }
 
         public string GetBPMUtilError()
         {
-            StringBuilder result = GetBPMUtilError(bpm);
-            return result.ToString();
+            // The text stays owned by the library, so it is copied and not freed.
+            return Marshal.PtrToStringAnsi(GetBPMUtilError(bpm));
         }
 
         public float GetBPMValue(string filename)

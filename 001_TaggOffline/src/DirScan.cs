@@ -29,6 +29,8 @@ namespace TaggOffline
                 dir = new DirectoryInfo(@directory);
             }
 
+            // A list left over from a call that threw is dropped first.
+            _files.Clear();
             IterateFiles(dir);
 
             // Return an Array of all the files that we've stored.
@@ -77,8 +79,13 @@ namespace TaggOffline
                 // (but it will iterate through the contents of the new dir)
                 else if (fsi is DirectoryInfo)
                 {
-                    // A subfolder is scanned fully as soon as it is met, with no depth limit.
-                    IterateFiles((DirectoryInfo)fsi);
+                    // A subfolder is scanned fully as soon as it is met, with no depth limit. A
+                    // subfolder that cannot be read is skipped and the scan goes on.
+                    try
+                    {
+                        IterateFiles((DirectoryInfo)fsi);
+                    }
+                    catch (UnauthorizedAccessException) { }
                 }
             }
         }    

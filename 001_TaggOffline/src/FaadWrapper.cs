@@ -76,6 +76,8 @@ namespace TaggOffline
 		public void DestroyFaadInfo()
 		{
 			DestroyFaadInfo(faad);
+			faad = IntPtr.Zero;
+			GC.SuppressFinalize(this);
 		}
 
 		public int GetFaadEntryInfo(string filename)

@@ -165,12 +165,11 @@ namespace TaggOffline
                 {
                     foreach (TreeNode chk in parentNode.Nodes)
                     {
-                        // The localized desktop label in the node path is swapped for the real
-                        // desktop directory so the filter matches stored paths. The label is
-                        // replaced wherever it occurs, so a drive folder whose path holds the same
-                        // text is rewritten as well.
-                        if (parentNode.Text == desktopName || chk.FullPath.Contains(desktopName))
-                            selCond = "Path='" + chk.FullPath.Replace(@"\\", @"\").Replace(desktopName, Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)).Replace("'", "''") + "'";
+                        // The localized desktop label leading a path under the desktop node is
+                        // swapped for the real desktop directory so the filter matches stored
+                        // paths. Paths under a drive are kept as they are.
+                        if (chk.FullPath.StartsWith(desktopName + "\\"))
+                            selCond = "Path='" + (Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + chk.FullPath.Substring(desktopName.Length)).Replace(@"\\", @"\").Replace("'", "''") + "'";
                         else
                             selCond = "Path='" + chk.FullPath.Replace(@"\\", @"\").Replace("'", "''") + "'";
                         DataRow[] dr = null;
@@ -222,8 +221,8 @@ namespace TaggOffline
                 {
                     foreach (TreeNode chk in parentNode.Nodes)
                     {
-                        if (parentNode.Text == desktopName || chk.FullPath.Contains(desktopName))
-                            selCond = "Path='" + chk.FullPath.Replace(@"\\", @"\").Replace(desktopName, Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)).Replace("'", "''") + "'";
+                        if (chk.FullPath.StartsWith(desktopName + "\\"))
+                            selCond = "Path='" + (Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + chk.FullPath.Substring(desktopName.Length)).Replace(@"\\", @"\").Replace("'", "''") + "'";
                         else
                             selCond = "Path='" + chk.FullPath.Replace(@"\\", @"\").Replace("'", "''") + "'";
                         DataRow[] dr = null;
@@ -251,10 +250,10 @@ namespace TaggOffline
                 {
                     foreach (TreeNode chk in parentNode.Nodes)
                     {
-                        // Under the desktop node only the child's own name is appended to the
-                        // desktop directory, so this branch covers direct desktop children only.
-                        if (parentNode.Text == desktopName)
-                            selCond = "Path='" + (Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\" + chk.Text).Replace("'", "''") + "'";
+                        // Under the desktop node the leading label is swapped for the desktop
+                        // directory, at any depth; paths under a drive are kept as they are.
+                        if (chk.FullPath.StartsWith(desktopName + "\\"))
+                            selCond = "Path='" + (Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + chk.FullPath.Substring(desktopName.Length)).Replace("'", "''") + "'";
                         else
                             selCond = "Path='" + chk.FullPath.Replace(@"\\", @"\").Replace("'", "''") + "'";
                         DataRow[] dr = null;
@@ -444,10 +443,9 @@ namespace TaggOffline
                                     dr = ds.Tables[0].Select("Path='" + dir.FullName.Replace(@"\\", @"\") + "'");
                             }
                         }
-                        // dr keeps the result from the previous folder when the data set is null
-                        // or has no tables; on the first folder it is still null here and the
-                        // exception is caught below, leaving the node partly built.
-                        if (dr.Length > 0)
+                        // dr stays null when the data set is null or has no tables, and then no
+                        // folder is added.
+                        if (dr != null && dr.Length > 0)
                         {
                             foreach (DataRow dr1 in dr)
                             {

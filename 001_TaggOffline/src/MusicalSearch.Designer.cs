@@ -87,7 +87,7 @@ namespace TaggOffline
             this.lbltitle.Name = "lbltitle";
             this.lbltitle.Size = new System.Drawing.Size(274, 18);
             this.lbltitle.TabIndex = 7;
-            this.lbltitle.Text = "Select folders that contains \\n your music files:";
+            this.lbltitle.Text = "Select folders that contains \n your music files:";
             this.lbltitle.UseCompatibleTextRendering = true;
             // 
             // trwFileExplorer

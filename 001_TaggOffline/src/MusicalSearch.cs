@@ -217,7 +217,8 @@ namespace TaggOffline
             catch (Exception ex)
             {
                 // On failure IsDone is set to true, while the success path leaves it false;
-                // IsLogged is set only on success.
+                // IsLogged is set only on success. The cause is logged.
+                Logger.Log(ex.ToString());
                 Program.Status="SC";
                 Program.IsDone = true;
             }

@@ -47,11 +47,11 @@ namespace TaggOffline.DataAccess
         }
 
         /// <summary>
-        /// Runs one non-query on its own connection and ignores any error, so callers cannot tell a
-        /// failed write from a successful one. An empty text also ends up here and is absorbed by
-        /// the catch.
+        /// Runs one non-query on its own connection and returns false on any error, so callers
+        /// can tell a failed write from a successful one. An empty text also ends up here and is
+        /// absorbed by the catch.
         /// </summary>
-        private void ExecuteQuery(string txtQuery)
+        private bool ExecuteQuery(string txtQuery)
         {
             try
             {
@@ -61,16 +61,17 @@ namespace TaggOffline.DataAccess
                 sql_cmd = sql_con.CreateCommand();
                 sql_cmd.CommandText = txtQuery;
                 sql_cmd.ExecuteNonQuery();
+                return true;
             }
             catch (Exception ex)
             {
+                return false;
             }
             finally
             {
                 // If SetConnection or Open throws before CreateCommand, sql_cmd still holds the
-                // previous call's command, or null on the first call. A null here throws out of
-                // the finally to the caller.
-                sql_cmd.Dispose();
+                // previous call's command, or null on the first call, which is skipped.
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -103,7 +104,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -137,7 +138,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -173,7 +174,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -207,7 +208,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -273,7 +274,7 @@ namespace TaggOffline.DataAccess
                 }
                 finally
                 {
-                    sql_cmd.Dispose();
+                    if (sql_cmd != null) sql_cmd.Dispose();
                     if (sql_con.State != ConnectionState.Closed)
                     {
                         sql_con.Dispose();
@@ -307,7 +308,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -390,7 +391,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -425,7 +426,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -460,7 +461,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -1218,10 +1219,10 @@ namespace TaggOffline.DataAccess
                 if (deleteQuery != "")
                 {
 
-                    string queryString = "delete from MusicFiles where " + deleteQuery.Replace("'", "''");
+                    string queryString = "delete from MusicFiles where " + deleteQuery;
                     ExecuteQuery(queryString);
 
-                    queryString = "delete from MusicFilesTemp where " + deleteQuery.Replace("'", "''");
+                    queryString = "delete from MusicFilesTemp where " + deleteQuery;
                     ExecuteQuery(queryString);
 
                 }
@@ -1264,9 +1265,10 @@ namespace TaggOffline.DataAccess
                 queryString = "insert into  SearchSelectedFolders (FolderName,Path,Selected) values ('"
                                + FolderName.Replace("'", "''") + "','" + Path.Replace("'", "''") + "','"
                                + EscapeLiteral(Selected) + "')";
-                // If the insert fails, the error is swallowed and the row is still added in
-                // memory, so the two copies can differ.
-                ExecuteQuery(queryString);
+                // If the insert fails, the row is not added in memory either, so the two copies
+                // stay in step.
+                if (!ExecuteQuery(queryString))
+                    return;
 
 
                 dsMusicLib.SearchSelectedFoldersRow musicSelectedFolders = null;
@@ -1345,7 +1347,8 @@ namespace TaggOffline.DataAccess
                 queryString = "insert into  UserSelectedFolders (FolderName,Path,Selected) values ('"
                                + FolderName.Replace("'", "''") + "','" + Path.Replace("'", "''") + "','"
                                + EscapeLiteral(Selected) + "')";
-                ExecuteQuery(queryString);
+                if (!ExecuteQuery(queryString))
+                    return;
 
                 dsMusicLib.UserSelectedFoldersRow musicSelectedFolders = null;
 
@@ -1431,7 +1434,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -1464,7 +1467,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();
@@ -1509,7 +1512,7 @@ namespace TaggOffline.DataAccess
         public DataTable GetElleliaGenreCount()
         {
             // These locals hide the fields of the same names. If Open throws, sql_cmd is still
-            // null here and the Dispose in the finally throws to the caller.
+            // null here, the Dispose in the finally is skipped and null is returned.
             Finisar.SQLite.SQLiteCommand sql_cmd = null;
             Finisar.SQLite.SQLiteDataAdapter DB;
             DataSet ds = new DataSet();
@@ -1538,7 +1541,7 @@ namespace TaggOffline.DataAccess
             }
             finally
             {
-                sql_cmd.Dispose();
+                if (sql_cmd != null) sql_cmd.Dispose();
                 if (sql_con.State != ConnectionState.Closed)
                 {
                     sql_con.Dispose();

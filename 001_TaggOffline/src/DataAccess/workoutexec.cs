@@ -601,7 +601,7 @@ namespace TaggOffline.DataAccess
 
                 dsWork.ReadXml(@"D:\DevUser(Do not Delete)\Projects\Tagg offline\DOC\ELLELIA.xml");
 
-                dsWorkout = new DataSet();
+                dsWorkout = dsWork;
 
                 DataTable dtWork = dsWorkout.Tables["workout"];
                 dtDetail = dsWorkout.Tables["detail"];

@@ -620,7 +620,7 @@ namespace TaggOffline.MusicFiles
                                         artist = currdr["Artist"].ToString();
                                         album = currdr["Title"].ToString();
                                     }
-                                    if (System.IO.File.Exists(currdr["FilePath"].ToString().Substring(0, currdr["FilePath"].ToString().LastIndexOf('.')) + ".wav") == true)
+                                    if (currdr["FilePath"].ToString().EndsWith(".m4a") && System.IO.File.Exists(currdr["FilePath"].ToString().Substring(0, currdr["FilePath"].ToString().LastIndexOf('.')) + ".wav") == true)
                                         File.Delete(currdr["FilePath"].ToString().Substring(0, currdr["FilePath"].ToString().LastIndexOf('.')) + ".wav");
                                     if (artist != "")
                                     {

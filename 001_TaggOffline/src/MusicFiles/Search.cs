@@ -94,14 +94,14 @@ namespace TaggOffline.MusicFiles
 
                     // No watcher is attached to the BgSongs folder or to My Documents. Both
                     // comparisons are exact string matches, so a trailing backslash or a different
-                    // case will not match.
-                    if (dirToScan != Application.StartupPath + @"\BgSongs" && dirToScan != Environment.GetFolderPath(Environment.SpecialFolder.Personal))
+                    // case will not match. An empty path gets no watcher either.
+                    if (dirToScan.Length != 0 && dirToScan != Application.StartupPath + @"\BgSongs" && dirToScan != Environment.GetFolderPath(Environment.SpecialFolder.Personal))
                     {
                         dirname = new DirectoryInfo(dirToScan);
                         // System and recovery folders are excluded by exact, case-sensitive name.
                         // The same list is repeated in FindInTreeView and IterateFiles and must be
-                        // kept in step with them.
-                        if (dirname.Name != "Program Files" && dirname.Name != "WINDOWS" && dirname.Name != "$Recycle.Bin" && dirname.Name != "TEMP" && dirname.Name != "RECYCLER" && dirname.Name != "System Volume Information" && dirname.Name != "FOUND.001" && dirname.Name != "FOUND.000" && dirname.Name != "Recycled")
+                        // kept in step with them. A folder that no longer exists gets no watcher.
+                        if (dirname.Exists && dirname.Name != "Program Files" && dirname.Name != "WINDOWS" && dirname.Name != "$Recycle.Bin" && dirname.Name != "TEMP" && dirname.Name != "RECYCLER" && dirname.Name != "System Volume Information" && dirname.Name != "FOUND.001" && dirname.Name != "FOUND.000" && dirname.Name != "Recycled")
                         {
                             FSWatcher[fswCounter] = new FileSystemWatcher();
                             FSWatcher[fswCounter].Path = dirname.FullName;
@@ -721,10 +721,10 @@ namespace TaggOffline.MusicFiles
                     // combined attribute string counts.
                     if (!((dir.Attributes).ToString().Contains(FileAttributes.ReparsePoint.ToString()))) //this is to get the getfilessytem details on  the exception "Access denied" files and folders.
                     {
-                        // After its first full scan, a folder is rescanned only if this exact
-                        // directory path is already in the UserSelectedFolders table. Otherwise
-                        // the method returns here, and none of its files or subfolders are visited
-                        // on this pass.
+                        // After its first full scan, a folder whose exact directory path is
+                        // already in the UserSelectedFolders table is not recorded again, but its
+                        // files and subfolders are still visited, so new ones are found.
+                        bool doNotAdd = false;
                         if (selected == true)
                         {
                             if (Program.stopAnalyzeFlag == true) return; // if user tries to cancel the file scanning
@@ -733,7 +733,6 @@ namespace TaggOffline.MusicFiles
                             DataSet ds = myMusic.GetUserSelectedFolders();
                             DataRow[] dr = null;
 
-                            bool doNotAdd = true;
                             if (ds != null)
                             {
                                 if (ds.Tables.Count > 0)
@@ -752,20 +751,19 @@ namespace TaggOffline.MusicFiles
                             {
                                 foreach (DataRow row in dr)
                                 {
-                                    doNotAdd = false;
+                                    doNotAdd = true;
                                 }
                             }
-                            if (doNotAdd) return;	//avoid storing already present "user selected folder" on db 
 
                         }
 
-                        // Every directory that reaches this point is recorded in
-                        // UserSelectedFolders with offset "-22". A later rescan with selected ==
-                        // true depends on these rows to decide whether to descend.
+                        // Every directory that reaches this point and is not yet recorded is
+                        // recorded in UserSelectedFolders with offset "-22".
                         SelectedFolders obj = new SelectedFolders();
                         obj.DocType = "UserSelectedFolders";
                         obj.Offset = "-22";
-                        obj.InsertData(dir.Name, dir.FullName);
+                        if (!doNotAdd)	//avoid storing already present "user selected folder" on db 
+                            obj.InsertData(dir.Name, dir.FullName);
 
 
                         //iterate though all the files and directories in startup dir 
@@ -813,8 +811,8 @@ namespace TaggOffline.MusicFiles
                             {
                                 if (fsi is System.IO.DirectoryInfo)
                                 {
-                                    // The recursion passes the same selected flag down, so each
-                                    // subfolder must also be in UserSelectedFolders on a rescan.
+                                    // The recursion passes the same selected flag down, so on a
+                                    // rescan a subfolder not yet in UserSelectedFolders is recorded.
                                     // The same system-folder name filter applies at every depth.
                                     IterateFiles((DirectoryInfo)fsi, selected); //recursive call 
                                 }
