@@ -264,7 +264,6 @@ namespace AutoUpdate
                 try
                 {
                     DownloadUpdateVersion();
-                    UpdateDownLoadInfo();
                 }
                 catch { Program.IsFilesDownloaded = false; }
 
@@ -384,6 +383,7 @@ namespace AutoUpdate
 
                     CompletedAll = true;
                     AddProgress(20);
+                    if (Exec) UpdateDownLoadInfo();
                 }
             }
         }
@@ -419,10 +419,13 @@ namespace AutoUpdate
         {
             SetConnection();
             sql_con.Open();
-            sql_cmd = sql_con.CreateCommand();
-            sql_cmd.CommandText = txtQuery;
-            sql_cmd.ExecuteNonQuery();
-            sql_con.Close();
+            try
+            {
+                sql_cmd = sql_con.CreateCommand();
+                sql_cmd.CommandText = txtQuery;
+                sql_cmd.ExecuteNonQuery();
+            }
+            finally { sql_con.Close(); }
         }
 
         private int GetCurrentApplicationVersion()
@@ -433,14 +436,17 @@ namespace AutoUpdate
 
             SetConnection();
             sql_con.Open();
-            sql_cmd = sql_con.CreateCommand();
-            sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
-            using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
+            try
             {
-                if (reader.Read())
-                    int.TryParse(reader["VersionNo"].ToString(), out CurVersion);
+                sql_cmd = sql_con.CreateCommand();
+                sql_cmd.CommandText = "Select * from ApplicationInfo Where VersionNo = (select Max(VersionNo) from ApplicationInfo)";
+                using (SQLiteDataReader reader = sql_cmd.ExecuteReader())
+                {
+                    if (reader.Read())
+                        int.TryParse(reader["VersionNo"].ToString(), out CurVersion);
+                }
             }
-            sql_con.Close();
+            finally { sql_con.Close(); }
 
             return CurVersion;
         }
@@ -525,7 +531,8 @@ namespace AutoUpdate
                 string msg = ds + str;
                 SetControlPropertyValue(lblStatus, "Text", msg);
 
-                util.DownloadFileUsingFTP(sourceFile, destinationFile);
+                if (!util.DownloadFileUsingFTP(sourceFile, destinationFile))
+                    throw new Exception("Download failed: " + sourceFile);
                 SetControlPropertyValue(lblStatus, "Text", "");
 
                 AddProgress(progressBarSlides);
@@ -610,8 +617,8 @@ namespace AutoUpdate
 
                     Program.IsLogged = IsLog;
 
-                    string Tempfolder = TempVersionFolder + "\\" + str;
-                    string Ftpfolder1 = FtpDirectory + "\\" + str;
+                    string Tempfolder = folderName;
+                    string Ftpfolder1 = Ftpfolder;
 
                     DownloadFilesFromDir(strFolderName, Tempfolder, Ftpfolder1);
 

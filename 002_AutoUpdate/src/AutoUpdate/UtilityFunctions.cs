@@ -135,6 +135,8 @@ namespace AutoUpdate
             StringBuilder result = new StringBuilder();
 
             FtpWebRequest ftp = null;
+            WebResponse response = null;
+            StreamReader reader = null;
             if (global::AutoUpdate.Program.IsLogged == false)
             {
                 return result.ToString().Split('\n');
@@ -151,9 +153,9 @@ namespace AutoUpdate
                     ftp.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
                     ftp.Method = WebRequestMethods.Ftp.ListDirectory;
 
-                    WebResponse response = ftp.GetResponse();
+                    response = ftp.GetResponse();
 
-                    StreamReader reader = new StreamReader(response.GetResponseStream());
+                    reader = new StreamReader(response.GetResponseStream());
 
                     string line = reader.ReadLine();
                     while (line != null)
@@ -179,6 +181,11 @@ namespace AutoUpdate
                     Files = null;
                     return Files;
 
+                }
+                finally
+                {
+                    if (reader != null) reader.Close();
+                    if (response != null) response.Close();
                 }
             }
 
@@ -208,7 +215,7 @@ namespace AutoUpdate
                 int readCount;
                 byte[] buffer = new byte[2048];
                 readCount = reader.Read(buffer, 0, bufferSize);
-                long totalbytes = 0;
+                long totalbytes = readCount;
                 Program.frm.AddProgress(2);
                 while (readCount > 0)
                 {
@@ -216,7 +223,7 @@ namespace AutoUpdate
                     readCount = reader.Read(buffer, 0, bufferSize);
                     totalbytes += readCount;
                     double progress = totalbytes;
-                    double max = buffer.Length;
+                    double max = cl;
                     double percentage = (progress / max);
                     int val = (int)(percentage * 100);
 
@@ -262,12 +269,13 @@ namespace AutoUpdate
         {
             int markPos = 0, NextPos = 0;
             bool Jf1 = false;
-            string Sotr = "";
+            string Sotr = strToChk;
             string Spfn = "";
-            if (strToChk != "")
+            if (!string.IsNullOrEmpty(strToChk))
             {
                 markPos = Sotr.IndexOf("\\");
-                if (markPos > 0)
+                NextPos = Sotr.Length;
+                if (markPos > -1)
                 {
                     Jf1 = true;
                     Spfn += Sotr.Substring(0, markPos);
@@ -285,10 +293,10 @@ namespace AutoUpdate
             {
                 if (Sotr.Length > 0)
                 {
-                    return Spfn = Spfn + "\\" + Sotr;
+                    return Spfn = Spfn + "\\\\" + SpecialCharRep(Sotr.Substring(1));
                 }
             }
-            return "";
+            return strToChk;
         }
         public string SpecialCharChk(string strToChk)
         {
@@ -307,15 +315,16 @@ namespace AutoUpdate
                     while (JumF == false)
                     {
                         markPos = Sotr.IndexOf("'");
+                        NextPos = Sotr.Length;
 
-                        if (markPos > 0)
+                        if (markPos > -1)
                         {
                             Jf1 = true;
-                            Spfn += Sotr.Substring(0, markPos);
-                            if (NextPos != markPos)
+                            Spfn += Sotr.Substring(0, markPos + 1) + "'";
+                            if (NextPos != markPos + 1)
                             {
 
-                                Sotr = Sotr.Substring(markPos, NextPos - markPos);
+                                Sotr = Sotr.Substring(markPos + 1, NextPos - markPos - 1);
                             }
                             else
                             {
@@ -331,10 +340,7 @@ namespace AutoUpdate
 
                     if (Jf1)
                     {
-                        if (Sotr.Length > 0)
-                        {
-                            return Spfn = Spfn + "'" + Sotr;
-                        }
+                        return Spfn = Spfn + Sotr;
                     }
 
                 }
@@ -344,7 +350,7 @@ namespace AutoUpdate
 #pragma warning restore CS0168 // The variable 'ex' is declared but never used
             {
             }
-            return "";
+            return strToChk;
         }
 
         public int isNumeric(string input)
@@ -370,7 +376,8 @@ namespace AutoUpdate
             if (reqFTP != null)
             {
                 reqFTP.Abort();
-                reqFTP.GetResponse().Close();
+                try { reqFTP.GetResponse().Close(); }
+                catch (WebException) { } // an aborted request has no response to close
             }
         }
         public string[] GetFolderList(string url)
@@ -378,6 +385,8 @@ namespace AutoUpdate
             StringBuilder result = new StringBuilder();
 
             FtpWebRequest ftp = null;
+            WebResponse response = null;
+            StreamReader reader = null;
             if (Program.IsLogged == false)
             {
                 return result.ToString().Split('\n');
@@ -394,9 +403,9 @@ namespace AutoUpdate
                     ftp.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
                     ftp.Method = WebRequestMethods.Ftp.ListDirectory;
 
-                    WebResponse response = ftp.GetResponse();
+                    response = ftp.GetResponse();
 
-                    StreamReader reader = new StreamReader(response.GetResponseStream());
+                    reader = new StreamReader(response.GetResponseStream());
 
                     string line = reader.ReadLine();
                     while (line != null)
@@ -420,6 +429,11 @@ namespace AutoUpdate
                 catch (Exception)
                 {
                     return null;
+                }
+                finally
+                {
+                    if (reader != null) reader.Close();
+                    if (response != null) response.Close();
                 }
             }
         }

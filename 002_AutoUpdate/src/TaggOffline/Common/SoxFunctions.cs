@@ -57,6 +57,8 @@ namespace TaggOffline.Common
                 P.StartInfo.RedirectStandardError = true;
                 P.Start();
                 String output = P.StandardOutput.ReadToEnd();
+                P.WaitForExit();
+                if (P.ExitCode != 0) throw new Exception("ffmpeg.exe exited with code " + P.ExitCode);
                 P.Close();
 
             }
@@ -97,6 +99,8 @@ namespace TaggOffline.Common
                 P.StartInfo.RedirectStandardError = true;
                 P.Start();
                 String output = P.StandardOutput.ReadToEnd();
+                P.WaitForExit();
+                if (P.ExitCode != 0) throw new Exception("ffmpeg.exe exited with code " + P.ExitCode);
                 P.Close();
                 P.Dispose();
             }
@@ -134,7 +138,7 @@ namespace TaggOffline.Common
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 P.StartInfo.CreateNoWindow = true;
                 P.StartInfo.RedirectStandardOutput = true;
-                P.StartInfo.RedirectStandardError = true;
+                P.StartInfo.RedirectStandardError = false;
                 P.Start();
                 String output = P.StandardOutput.ReadToEnd();
                 P.Close();
@@ -231,7 +235,7 @@ namespace TaggOffline.Common
             {
 
                 P = new Process();
-                string StaticArg = "trim " + Start + " " + (Length * 0.001);
+                string StaticArg = "trim " + Start + " " + (Length * 0.001).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 P.StartInfo.FileName = "sox.exe";
                 P.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + StaticArg;
                 P.StartInfo.UseShellExecute = false;
