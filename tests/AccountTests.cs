@@ -92,18 +92,22 @@ namespace Tests
             return shown;
         }
 
-        [Fact]
-        public void SupportMessageIsMailedWithLogAndDatabase()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)] // no log.txt yet: sent without it
+        public void SupportMessageIsMailedWithLogAndDatabase(bool log)
         {
             StartTests.Set("UserName", "runner@example.org");
+            if (!log) File.Delete(Path.Combine(TestSupport.Dir, "log.txt"));
             string[] before = Mails();
             Assert.Equal("Sent to support", Send("My workout is not generated"));
 
             string[] mails = Mails().Except(before).Select(File.ReadAllText).ToArray();
             Assert.Equal(2, mails.Length);
             string report = mails.Single(m => m.Contains("X-Envelope-To: support@ellelia.example"));
-            foreach (string part in new[] { "User Email :runner@example.org", "Software Info", "System Info", "Antivirus Info", "Itunes Info", "My workout is not generated", "filename=log.txt", "filename=TAGOfflineDB.db" })
+            foreach (string part in new[] { "User Email :runner@example.org", "Software Info", "System Info", "Antivirus Info", "Itunes Info", "My workout is not generated", "filename=TAGOfflineDB.db" })
                 Assert.Contains(part, report);
+            Assert.Equal(log, report.Contains("filename=log.txt"));
             Assert.Contains(mails, m => m.Contains("X-Envelope-To: runner@example.org"));
         }
 

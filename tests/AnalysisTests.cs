@@ -48,12 +48,30 @@ namespace Tests
         {
             Song("music/rock.mp3", "TPE1=Stone Band", "TIT2=Hard Road", "TALB=Roads", "TCON=Rock", "TBPM=128");
             Song("music/placed.mp3", "TPE1=Dance Crew", "TIT2=Floor Filler", "TALB=Nights", "TBPM=118");
+            File.WriteAllText(Path.Combine(dir, "music/placed.wav"), "the user's own wav");
             Scan();
             Analyze();
             // placed.mp3 has no genre: the temp pass places it from its Last.fm tags, once.
             Assert.Equal("placed.mp3|dance|house-electro|118\nrock.mp3|Rock|pop-rock|128",
                 TestSupport.Sqlite("select FileName, Genre, ElleliaGenre, BPM from MusicFiles order by FileName"));
             Assert.Equal("", TestSupport.Sqlite("select FileName from MusicFilesTemp"));
+            // only an m4a's wav is the temp pass's own
+            Assert.True(File.Exists(Path.Combine(dir, "music/placed.wav")));
+        }
+
+        [Fact]
+        public void RescanFindsNewSubfolderPastAMissingFolder()
+        {
+            // "gone" is registered first and deleted before the scan
+            Directory.CreateDirectory(Path.Combine(dir, "gone"));
+            Scan("gone", "music");
+            Directory.Delete(Path.Combine(dir, "gone"));
+            string old = Song("music/old.mp3", "TPE1=Old Band");
+            search.ScanSelectedFolders();
+            Assert.Equal(new[] { old }, Get<List<string>>("_files"));
+            string added = Song("music/new/added.mp3", "TPE1=New Band");
+            search.ScanSelectedFolders();
+            Assert.Contains(added, Get<List<string>>("_files"));
         }
 
         [Theory]
@@ -122,11 +140,13 @@ namespace Tests
             Assert.Equal("0", Poll("select count(*) from MusicFiles", "0"));
         }
 
-        /// <summary>Registers dir\music as MusicalSearch's tree does when it is checked, and scans.</summary>
-        void Scan()
+        /// <summary>Registers dir\music (or the given folders) as MusicalSearch's tree does when they are checked, and scans.</summary>
+        void Scan(params string[] folders)
         {
             TreeView tree = new TreeView();
-            tree.Nodes.Add(dir).Nodes.Add("music").Checked = true;
+            TreeNode root = tree.Nodes.Add(dir);
+            foreach (string folder in folders.Length == 0 ? new[] { "music" } : folders)
+                root.Nodes.Add(folder).Checked = true;
             search.InOtherFolders(tree);
             search.ScanSelectedFolders();
         }

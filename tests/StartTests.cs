@@ -41,21 +41,25 @@ namespace Tests
 
         static void Call(string method) { Program.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); }
 
-        [Fact]
-        public void FirstStartDownloadsThePacks()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // a song folder with nothing in it: its listing is one empty name
+        public void FirstStartDownloadsThePacks(bool emptySongFolder)
         {
-            string kept = Path.Combine(TestSupport.Dir, "Vocals/french/Jingle.mp3");
+            string kept = Path.Combine(TestSupport.Dir, "Vocals/french/Jingle.mp3"), empty = Ftp + "/SpecificSongs/Empty";
             Directory.CreateDirectory(Path.GetDirectoryName(kept));
             File.WriteAllText(kept, "already here");
+            if (emptySongFolder) Directory.CreateDirectory(empty);
             Set("DownloadPackFlag", true);
             DownloadScreen screen = new DownloadScreen();
-            Application.Run(screen); // as Main: the screen closes itself when the packs are down
+            try { Application.Run(screen); } // as Main: the screen closes itself when the packs are down
+            finally { if (emptySongFolder) Directory.Delete(empty); }
 
             string[] served = Directory.GetFiles(Ftp + "/Vocals/french").Concat(Directory.GetFiles(Ftp + "/SpecificSongs", "*", SearchOption.AllDirectories)).ToArray();
             foreach (string f in served.Where(f => !f.EndsWith("french/Jingle.mp3")))
                 Assert.Equal(File.ReadAllBytes(f), File.ReadAllBytes(TestSupport.Dir + f.Substring(Ftp.Length)));
             Assert.Equal("already here", File.ReadAllText(kept));
-            Assert.Equal(served.Length * 10, Field<ProgressBar>(screen, "pbDownLoad").Maximum);
+            Assert.Equal((served.Length + (emptySongFolder ? 1 : 0)) * 10, Field<ProgressBar>(screen, "pbDownLoad").Maximum);
             Assert.Equal("Downloading specificsong pack.", Field<Label>(screen, "lblStatus").Text);
         }
 
@@ -87,6 +91,23 @@ namespace Tests
             Assert.Equal(starts, updaters.Length == 1);
             Assert.Equal(starts, main.GetData("marker"));
             AppDomain.Unload(main);
+        }
+
+        [Theory]
+        [InlineData(null, true)] // not stored: on
+        [InlineData("False", false)]
+        public void AutoStartWritesTheRunEntry(string autoStart, bool written)
+        {
+            using (RegistryKey run = Registry.CurrentUser.CreateSubKey(RunKey))
+            using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\ELLELIA"))
+            {
+                run.DeleteValue("Ellelia", false);
+                if (autoStart == null) k.DeleteValue("AutoStart", false); else k.SetValue("AutoStart", autoStart);
+                Call("AddInStartUp");
+                Assert.Equal(written, run.GetValue("Ellelia") != null);
+                run.DeleteValue("Ellelia", false);
+                k.DeleteValue("AutoStart", false);
+            }
         }
 
         static void CheckForLaterVersion()

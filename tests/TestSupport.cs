@@ -22,10 +22,10 @@ namespace Tests
             Sqlite(File.ReadAllText(Path.Combine(Dir, "TAGOfflineDB.sql")));
         }
 
-        /// <summary>Runs SQL on the test database with Debian's sqlite3 and returns its output.</summary>
-        public static string Sqlite(string sql)
+        /// <summary>Runs SQL on the test database (or the one in dir) with Debian's sqlite3 and returns its output.</summary>
+        public static string Sqlite(string sql, string dir = null)
         {
-            ProcessStartInfo info = new ProcessStartInfo("sqlite3", "-cmd \".timeout 5000\" \"" + Path.Combine(Dir, "TAGOfflineDB.db") + "\"");
+            ProcessStartInfo info = new ProcessStartInfo("sqlite3", "-cmd \".timeout 5000\" \"" + Path.Combine(dir ?? Dir, "TAGOfflineDB.db") + "\"");
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;

@@ -61,8 +61,10 @@ namespace Tests
             if (Directory.Exists(temp)) Directory.Delete(temp, true); // left by a song element picked alone
         }
 
-        [Fact]
-        public void GenerateQueuedWorkout()
+        [Theory]
+        [InlineData("0", "workout3_Course_debutant.mp3")]
+        [InlineData("1", "workout3_Course_debutant_no_comments.mp3")] // queued without comments
+        public void GenerateQueuedWorkout(string vocalType, string name)
         {
             Song("run1.mp3", 25, 100, "Rock");
             Song("run2.mp3", 25, 110, "Rock");
@@ -80,9 +82,12 @@ namespace Tests
             LoadLibrary();
             Environment.SetEnvironmentVariable("ITUNES_LIBRARY", dir + "/itunes.txt");
 
-            Generate();
+            string queue = Path.Combine(Run, "../servers/data/queue.csv"), queued = File.ReadAllText(queue);
+            File.WriteAllText(queue, queued.Replace("7,runner@example.org,3,pop-rock,0,", "7,runner@example.org,3,pop-rock," + vocalType + ","));
+            try { Generate(); }
+            finally { File.WriteAllText(queue, queued); }
 
-            string mp3 = dir + "/out/workout3_Course_debutant.mp3";
+            string mp3 = dir + "/out/" + name;
             // one minute of intro, the workout's 2 minutes, one minute of outro
             Assert.InRange(new UtilityFunctions().getDuration(mp3), 239000, 243000);
             ID3Info tag = new ID3Info(mp3, true);
@@ -91,8 +96,8 @@ namespace Tests
             Assert.Equal(new[] { "queue_id=7\tstatus=3", "queue_id=7\tstatus=3" }, StatusLines().Skip(statusLines).Select(l => l.Split(new[] { '\t' }, 2)[1]));
             Assert.Equal("0", new WorkoutSystem().LoadWorkoutInfo().Tables["root"].Rows[0]["queue_id"]);
             Assert.Equal(mp3, File.ReadAllText(dir + "/itunes.txt").Trim().Replace('\\', '/'));
-            // the songs placed in the workout are marked as just used
-            Assert.Equal("run1.mp3|0\nrun2.mp3|0\nrun3.mp3|0\nslow.mp3|1", TestSupport.Sqlite("select FileName, Usage from MusicFiles order by FileName"));
+            // the songs placed in the workout are marked as just used, then every song counts one more workout
+            Assert.Equal("run1.mp3|1\nrun2.mp3|1\nrun3.mp3|1\nslow.mp3|2", TestSupport.Sqlite("select FileName, Usage from MusicFiles order by FileName"));
         }
 
         [Theory]
@@ -138,13 +143,27 @@ namespace Tests
                 TestSupport.Sqlite(string.Format("insert into MusicFiles (Active, FileName, FilePath, BPM, Duration, ElleliaGenre, Selected, Usage) values ('false', '{0}', '{1}', '{2}', '2000', '{3}', 'false', '{4}');",
                     v[0], Song(v[0], 2, 60, "Rock"), v[1], v[2], v[3]));
             }
+            Assert.Contains(@"temp\" + picked, Band(min, max));
+        }
+
+        [Fact]
+        public void EmptySpecificSongPackEndsTheElement()
+        {
+            // the Superspeed folder is there but holds no song (a failed download)
+            foreach (string f in Directory.GetFiles(TestSupport.Dir + "/SpecificSongs/Superspeed")) File.Delete(f);
+            LoadLibrary();
+            Assert.DoesNotContain("Superspeed", Band(95, 100));
+        }
+
+        /// <summary>GetBgSongsFromDB for one song element of a second; the background songs it picked.</summary>
+        static string Band(int min, int max)
+        {
             StartTests.Set("workoutIdleFlag", false);
             Workout w = new Workout();
-            // GenerateBgSongs' state for one song element of a second, then its selection
             foreach (var f in new (string, object)[] { ("dsMusicT", new MusicSystem().GetMusicData()), ("bpmMin", min), ("bpmMax", max), ("bgTotDuration", 1000) })
                 typeof(Workout).GetField(f.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(w, f.Item2);
             AnsweringYes(() => typeof(Workout).GetMethod("GetBgSongsFromDB", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { "'pop-rock'" }));
-            Assert.Contains(@"temp\" + picked, StartTests.Field<string>(w, "selBgSong"));
+            return StartTests.Field<string>(w, "selBgSong");
         }
 
         static string[] StatusLines() { return File.Exists(StatusLog) ? File.ReadAllLines(StatusLog) : new string[0]; }

@@ -760,14 +760,14 @@ namespace TaggOffline.Common
             string mysubstr = "";
             string newstr = "";
 
-            // Doubles the first backslash of strToChk when it is not the first character, for
-            // example "a\b\c" gives "a\\b\c"; otherwise "" is returned.
-            if (strToChk != "")
+            // Doubles each backslash of strToChk, so "a\b\c" gives "a\\b\\c"; a string
+            // without one comes back as it is.
+            if (!string.IsNullOrEmpty(strToChk))
             {
                 mysubstr = strToChk;
                 sIndx = strToChk.Length;
                 indx = mysubstr.IndexOf("\\");
-                if (indx > 0)
+                if (indx > -1)
                 {
                     stage = true;
                     newstr += mysubstr.Substring(0, indx);
@@ -785,10 +785,10 @@ namespace TaggOffline.Common
             {
                 if (mysubstr.Length > 0)
                 {
-                    return newstr = newstr + "\\" + mysubstr;
+                    return newstr = newstr + "\\\\" + SpecialCharRep(mysubstr.Substring(1));
                 }
             }
-            return "";
+            return strToChk;
         }
 
         /// <summary>
@@ -838,9 +838,11 @@ namespace TaggOffline.Common
         {
             if (reqFTP != null)
             {
-                // Abort cancels the request held in reqFTP by DownloadFileUsingFTP and closes its
-                // response; asking for the response after the abort would throw.
+                // Abort cancels the request held in reqFTP by DownloadFileUsingFTP; an aborted
+                // request has no response to close.
                 reqFTP.Abort();
+                try { reqFTP.GetResponse().Close(); }
+                catch (WebException) { }
             }
         }
 
