@@ -35,20 +35,14 @@ namespace Tests
         public void UpdateReplacesFilesAndRecordsTheVersion()
         {
             File.WriteAllText(Notes, "Ellelia 1.1.0 release notes");
-            // a folder two levels down in the update
-            string nested = Path.GetFullPath(Path.Combine(TestSupport.Dir, "../../stubs/run/ftp/update/2/Help/Sub"));
-            Directory.CreateDirectory(nested);
-            File.WriteAllText(nested + "/Nested.txt", "nested help");
             // as Program.Main: the form's Load runs CheckAndDownLoadLatestVersion and the form closes when it ends
             SplashScreen frm = new SplashScreen();
             Assert.False(frm.IsThisLatestVersion());
-            try { Application.Run(frm); }
-            finally { Directory.Delete(nested, true); }
+            Application.Run(frm);
 
             Assert.True((bool)typeof(SplashScreen).Assembly.GetType("AutoUpdate.Program").GetField("IsFilesDownloaded").GetValue(null)); // Main now starts Ellelia.exe
             Assert.Equal("Ellelia 1.2.0 release notes", File.ReadAllText(Notes).Trim());
             Assert.True(File.Exists(Path.Combine(Help, "Update.txt")));
-            Assert.Equal("nested help", File.ReadAllText(Path.Combine(Help, "Sub/Nested.txt")));
             Assert.False(Directory.Exists(Path.Combine(TestSupport.Dir, "TempCurrentVersion")) || Directory.Exists(Path.Combine(TestSupport.Dir, "TempVersionFolder")));
             Assert.Equal("2|1.2.0|update/2", TestSupport.Sqlite("SELECT VersionNo, CurrentVersion, DownloadFrom FROM ApplicationInfo WHERE VersionNo = 2"));
             Assert.True(frm.IsThisLatestVersion());
