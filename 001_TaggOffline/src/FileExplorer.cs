@@ -147,7 +147,7 @@ namespace TaggOffline
         {
             try
             {
-                DataSet dsExcludeFiles = oMusic.GetSearchSelectedFolders();
+                DataSet dsSearchFolders = oMusic.GetSearchSelectedFolders();
                 string desktopName = string.Empty;
                 string selCond = string.Empty;
                 desktopName = GetValueFromSearchResource("desktopText", "Desktop");
@@ -175,11 +175,11 @@ namespace TaggOffline
                         DataRow[] dr = null;
 
                         // With no data set or no table, every child ends up unchecked.
-                        if (dsExcludeFiles != null)
+                        if (dsSearchFolders != null)
                         {
-                            if (dsExcludeFiles.Tables.Count > 0)
+                            if (dsSearchFolders.Tables.Count > 0)
                             {
-                                dr = dsExcludeFiles.Tables[0].Select(selCond);
+                                dr = dsSearchFolders.Tables[0].Select(selCond);
                                 if (dr.Length > 0)
                                 {
                                     chk.Checked = true;
@@ -208,7 +208,7 @@ namespace TaggOffline
         {
             try
             {
-                DataSet dsExcludeFiles = oMusic.GetSearchSelectedFolders();
+                DataSet dsSearchFolders = oMusic.GetSearchSelectedFolders();
                 DataSet dsUserPath = oMusic.GetUserSelectedFolders();
                 string desktopName = string.Empty;
                 string selCond = string.Empty;
@@ -420,7 +420,7 @@ namespace TaggOffline
                     DataSet ds = new DataSet();
                     ds = os.GetUserSelectedFolders();
                     DataRow[] dr = null;
-                    bool flag = true;
+                    bool notSelected = true;
                     // Only subfolders that appear in the user-selected folders table are added,
                     // and each one is added already checked, so this overload shows the chosen
                     // folders rather than the whole drive.
@@ -435,8 +435,7 @@ namespace TaggOffline
                                 // would end the string literal in the filter expression.
                                 if (dir.FullName.Contains("'"))
                                 {
-                                    UtilityFunctions u = new UtilityFunctions();
-                                    string st = u.SpecialCharChk(dir.FullName);
+                                    string st = new UtilityFunctions().SpecialCharChk(dir.FullName);
                                     dr = ds.Tables[0].Select("Path='" + st.Replace(@"\\", @"\") + "'");
                                 }
                                 else
@@ -449,12 +448,12 @@ namespace TaggOffline
                         {
                             foreach (DataRow dr1 in dr)
                             {
-                                // Any matching row clears flag; flag is reset to true after every
+                                // Any matching row clears notSelected, which is reset to true after every
                                 // folder so one match does not carry over to the next.
-                                flag = false;
+                                notSelected = false;
                             }
                         }
-                        if (!flag)
+                        if (!notSelected)
                         {
                             if (dir.Name != "TEMP" && dir.Name != "RECYCLER" && dir.Name != "System Volume Information" && dir.Name != "FOUND.001" && dir.Name != "FOUND.000" && dir.Name != "Recycled")
                             {
@@ -467,7 +466,7 @@ namespace TaggOffline
                             }
                         }
 
-                        flag = true;
+                        notSelected = true;
                     }
                 }
             }

@@ -145,7 +145,7 @@ namespace TaggOffline
               if (Context.Parameters.ContainsKey("QUICKLAUNCH_SHORTCUT"))
                   quicklaunch = Context.Parameters["QUICKLAUNCH_SHORTCUT"] != string.Empty;
               if (Context.Parameters.ContainsKey("VERSION"))
-                  ver = (string)Context.Parameters["VERSION"].ToString();
+                  ver = Context.Parameters["VERSION"].ToString();
               if (desktop)
               {
                   string folder = null;
@@ -155,9 +155,9 @@ namespace TaggOffline
                   {
                       try
                       {
-                          object shell = "AllUsersDesktop";
+                          object folderName = "AllUsersDesktop";
                           IWshRuntimeLibrary.WshShell WshShell = new IWshRuntimeLibrary.WshShellClass();
-                          folder = ((IWshRuntimeLibrary.IWshShell3)WshShell).SpecialFolders.Item(ref shell).ToString();
+                          folder = ((IWshRuntimeLibrary.IWshShell3)WshShell).SpecialFolders.Item(ref folderName).ToString();
                       }
                       catch
                       { 
@@ -196,7 +196,7 @@ namespace TaggOffline
               }
         }
 
-        void LaunchApplication(String dir)
+        void LaunchApplication(String exePath)
         {
             ManagementScope scope = new ManagementScope(ManagementPath.DefaultPath);
             SelectQuery query_obj = new SelectQuery("Win32_LoggedOnUser");
@@ -204,32 +204,32 @@ namespace TaggOffline
             ManagementObjectCollection mgmt_objcollection = mgmt_obj_searcher.Get();
             string domName = "";
             string usrName = "";
-            foreach (ManagementObject forusr in mgmt_objcollection)
+            foreach (ManagementObject loggedOnUser in mgmt_objcollection)
             {
-                ManagementObject mgmtobj = new ManagementObject(forusr["Dependent"].ToString());
+                ManagementObject mgmtobj = new ManagementObject(loggedOnUser["Dependent"].ToString());
                 String logonType = mgmtobj["LogonType"].ToString();
                 // LogonType 2 is an interactive logon. The last matching session found wins.
                 if (mgmtobj["LogonType"].ToString() == "2")
                 {
-                    mgmtobj = new ManagementObject(forusr["Antecedent"].ToString());
+                    mgmtobj = new ManagementObject(loggedOnUser["Antecedent"].ToString());
                     usrName = mgmtobj["Caption"].ToString();
                 }
             }
             if (usrName != "")
             {
-                ScheduledTasks yy = new ScheduledTasks();
+                ScheduledTasks scheduledTasks = new ScheduledTasks();
                 Task newtask;
                 try
                 {
                     // A GUID name keeps the task from clashing with an existing one. On
                     // ArgumentException the program is not launched at all.
-                    newtask = yy.CreateTask(Guid.NewGuid().ToString());
+                    newtask = scheduledTasks.CreateTask(Guid.NewGuid().ToString());
                 }
                 catch (ArgumentException)
                 {
                     return;
                 }
-                newtask.ApplicationName = dir;
+                newtask.ApplicationName = exePath;
                 // The task runs only while that user is logged on, and passing a null password
                 // relies on that flag.
                 newtask.Flags = TaskFlags.RunOnlyIfLoggedOn;
@@ -243,7 +243,7 @@ namespace TaggOffline
             {
                 Process process = new Process();
                 process = new Process();
-                process.StartInfo.FileName = dir;
+                process.StartInfo.FileName = exePath;
                 process.Start();
             }
         }
@@ -472,9 +472,9 @@ namespace TaggOffline
         {
             try
             {
-                object shell = "AllUsersDesktop";
+                object folderName = "AllUsersDesktop";
                 IWshRuntimeLibrary.WshShell WshShell = new IWshRuntimeLibrary.WshShellClass();
-                string folder = ((IWshRuntimeLibrary.IWshShell3)WshShell).SpecialFolders.Item(ref shell).ToString();
+                string folder = ((IWshRuntimeLibrary.IWshShell3)WshShell).SpecialFolders.Item(ref folderName).ToString();
                 DeleteShortcut(folder, ShortcutName);
             }
             catch { }

@@ -323,13 +323,13 @@ namespace TaggOffline.BusinessFacade
 		}
 	
 		/// <summary>
-		/// Marks one song by file name; UpdateUnselectedSongUsageStatus below takes no argument and
+		/// Marks one song by file path; UpdateUnselectedSongUsageStatus below takes no argument and
 		/// applies to whatever the data layer treats as unselected.
 		/// </summary>
-		public void UpdateSelectedSongUsageStatus(string FileName)
+		public void UpdateSelectedSongUsageStatus(string FilePath)
 		{
 			MusicExec clsMusicExec=new MusicExec();
-			clsMusicExec.UpdateSelectedSongUsageStatus(FileName);
+			clsMusicExec.UpdateSelectedSongUsageStatus(FilePath);
 		}
 		public void UpdateUnselectedSongUsageStatus()
 		{

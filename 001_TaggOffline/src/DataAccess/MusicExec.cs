@@ -734,12 +734,12 @@ namespace TaggOffline.DataAccess
         /// <summary>
         /// Resets the play-age counter of one track, matched on FilePath, to 0.
         /// </summary>
-        public void UpdateSelectedSongUsageStatus(string FileName)
+        public void UpdateSelectedSongUsageStatus(string FilePath)
         {
             try
             {
                 string queryString = "";
-                queryString = "update MusicFiles set Usage='0' where  FilePath='" + FileName.Replace("'", "''") + "'";
+                queryString = "update MusicFiles set Usage='0' where  FilePath='" + FilePath.Replace("'", "''") + "'";
                 ExecuteQuery(queryString);
             }
             catch (Exception ex)
@@ -1019,9 +1019,7 @@ namespace TaggOffline.DataAccess
                 // Minimizing keeps the iTunes window from covering the app while the library is
                 // read.
                 app.BrowserWindow.Minimized = true;
-                IITLibraryPlaylist newFilePlaylist = app.LibraryPlaylist;
-
-                DeleteItunesTempMusicFiles(newFilePlaylist);
+                DeleteItunesTempMusicFiles(app.LibraryPlaylist);
             }
             catch (Exception)
             {
@@ -1035,10 +1033,10 @@ namespace TaggOffline.DataAccess
             {
 
                 IITTrackCollection tracks = playlist.Tracks;
-                int i = tracks.Count;
+                int trackCount = tracks.Count;
                 // iTunes COM collections are 1-based, so indexes run from 1 through Count
                 // inclusive.
-                for (int j = 1; j <= i; j++)
+                for (int j = 1; j <= trackCount; j++)
                 {
                     IITTrack track = tracks[j];
                     // Only file tracks implement IITFileOrCDTrack and carry a Location; other
@@ -1149,8 +1147,7 @@ namespace TaggOffline.DataAccess
             {
                 iTunesApp app = new iTunesAppClass();
                 app.BrowserWindow.Minimized = true;
-                IITLibraryPlaylist newFilePlaylist = app.LibraryPlaylist;
-                DeleteItunesMusicFiles(newFilePlaylist);
+                DeleteItunesMusicFiles(app.LibraryPlaylist);
             }
             catch (Exception)
             {
@@ -1164,9 +1161,9 @@ namespace TaggOffline.DataAccess
             {
 
                 IITTrackCollection tracks = playlist.Tracks;
-                int i = tracks.Count;
+                int trackCount = tracks.Count;
                 // 1-based COM indexing, as in DeleteItunesTempMusicFiles.
-                for (int j = 1; j <= i; j++)
+                for (int j = 1; j <= trackCount; j++)
                 {
 
                     IITTrack track = tracks[j];

@@ -335,7 +335,7 @@ namespace TaggOffline.DataAccess
                 {
                     // A non-empty UserLikes always ends in ",", so the last split piece is empty.
                     // That is where the trailing comma of sGenres is cut and the loop stops.
-                    if (sGenre[i].ToString() == "")
+                    if (sGenre[i] == "")
                     {
                         if (sGenres != "")
                         {
@@ -343,7 +343,7 @@ namespace TaggOffline.DataAccess
                             break;
                         }
                     }
-                    sGenres += "'" + sGenre[i].ToString() + "',";
+                    sGenres += "'" + sGenre[i] + "',";
 
                 }
             }
@@ -395,41 +395,36 @@ namespace TaggOffline.DataAccess
                         DataRow[] drStartPosition = dsWorkout.Tables["startPos"].Select("element_Id=" + stElementId);
                         if (drStartPosition != null)
                         {
-                            DataRow drstart = drStartPosition[0];
-                            drNewSong["startpos"] = drstart["value"].ToString();
+                            drNewSong["startpos"] = drStartPosition[0]["value"].ToString();
 
                         }
                         DataRow[] drDurationPosition = dsWorkout.Tables["duration"].Select("element_Id=" + stElementId);
                         if (drDurationPosition != null)
                         {
-                            DataRow drstart = drDurationPosition[0];
-                            drNewSong["Duration"] = Convert.ToInt32(drstart["value"]);
+                            drNewSong["Duration"] = Convert.ToInt32(drDurationPosition[0]["value"]);
 
                         }
                         DataRow[] drEffectInPosition = dsWorkout.Tables["effectIn"].Select("element_Id=" + stElementId);
                         if (drEffectInPosition != null)
                         {
-                            DataRow drstart = drEffectInPosition[0];
-                            drNewSong["EffectIn"] = drstart["value"].ToString();
+                            drNewSong["EffectIn"] = drEffectInPosition[0]["value"].ToString();
 
                         }
 
                         DataRow[] drEffectOutPosition = dsWorkout.Tables["effectout"].Select("element_Id=" + stElementId);
                         if (drEffectInPosition != null)
                         {
-                            DataRow drstart = drEffectOutPosition[0];
-                            drNewSong["EffectOut"] = drstart["value"].ToString();
+                            drNewSong["EffectOut"] = drEffectOutPosition[0]["value"].ToString();
 
                         }
 
                         DataRow[] drbpmMin = dsWorkout.Tables["bpmMin"].Select("element_Id=" + stElementId);
                         if (drbpmMin != null)
                         {
-                            DataRow drstart = drbpmMin[0];
                             // bpm values go through double so fractional text converts.
                             // Convert.ToInt32 rounds to even: 120.5 becomes 120 and 121.5 becomes
                             // 122.
-                            double dvalue = Convert.ToDouble(drstart["value"]);
+                            double dvalue = Convert.ToDouble(drbpmMin[0]["value"]);
                             drNewSong["bpmMin"] = Convert.ToInt32(dvalue);
 
                         }
@@ -437,8 +432,7 @@ namespace TaggOffline.DataAccess
                         DataRow[] drbpmMax = dsWorkout.Tables["bpmMax"].Select("element_Id=" + stElementId);
                         if (drbpmMax != null)
                         {
-                            DataRow drstart = drbpmMax[0];
-                            double dvalue = Convert.ToDouble(drstart["value"]);
+                            double dvalue = Convert.ToDouble(drbpmMax[0]["value"]);
                             drNewSong["bpmMax"] = Convert.ToInt32(dvalue);
 
                         }
@@ -447,22 +441,20 @@ namespace TaggOffline.DataAccess
                         DataRow[] drplace = dsWorkout.Tables["element"].Select("element_Id=" + stElementId);
                         if(drplace.Length>0)
                         {
-                          DataRow drstart = drplace[0];
-                          drNewSong["place"] = Convert.ToInt32(drstart["place"]);
+                          drNewSong["place"] = Convert.ToInt32(drplace[0]["place"]);
                         }
 
                         DataRow[] dforigine = dsWorkout.Tables["origineforce"].Select("element_Id=" + stElementId);
                         if (dforigine != null)
                         {
-                            DataRow drstart = dforigine[0];
-                            drNewSong["origineforce"] = drstart["value"].ToString();
+                            DataRow drOrigineForce = dforigine[0];
+                            drNewSong["origineforce"] = drOrigineForce["value"].ToString();
                             // spfile is left DBNull when no catalogue song has this origineforce
                             // id.
-                            DataRow[] dfsongs = dsSpSongs.Tables["song"].Select("id='" + drstart["value"].ToString() + "'");
+                            DataRow[] dfsongs = dsSpSongs.Tables["song"].Select("id='" + drOrigineForce["value"].ToString() + "'");
                             if (dfsongs.Length > 0)
                             {
-                                DataRow drsongs = dfsongs[0];
-                                drNewSong["spfile"] = drsongs["file"].ToString();
+                                drNewSong["spfile"] = dfsongs[0]["file"].ToString();
                             }
                         }
                         
@@ -544,8 +536,7 @@ namespace TaggOffline.DataAccess
                                 {
                                     if (drV.Length > 0)
                                     {
-                                        DataRow drvo = drV[0];
-                                        if (drvo["vocal_type"].ToString() != "1")
+                                        if (drV[0]["vocal_type"].ToString() != "1")
                                         {
                                             continue;
                                         }
@@ -560,8 +551,7 @@ namespace TaggOffline.DataAccess
                         DataRow[] drStart = dsWorkout.Tables["startPos"].Select("element_Id=" + stElementId);
                         if (drStart.Length > 0)
                         {
-                            DataRow drstart = drStart[0];
-                            drNewVoc["startpos"] = drstart["value"].ToString();
+                            drNewVoc["startpos"] = drStart[0]["value"].ToString();
 
                         }
 
@@ -571,8 +561,7 @@ namespace TaggOffline.DataAccess
                         DataRow[] drplace = dsWorkout.Tables["element"].Select("element_Id=" + stElementId);
                         if (drplace.Length > 0)
                         {
-                            DataRow drstart = drplace[0];
-                            drNewVoc["place"] = Convert.ToInt32(drstart["place"]);
+                            drNewVoc["place"] = Convert.ToInt32(drplace[0]["place"]);
                         }
                         dtVocalElement.Rows.Add(drNewVoc);
 

@@ -142,12 +142,11 @@ namespace TaggOffline.Pages
         private void DownloadScreen_Load(object sender, EventArgs e)
         {
             int iThread;
-            DownloadDelegate RemoteSyncDel = new DownloadDelegate(downloadMusicPack);
+            DownloadDelegate downloadDel = new DownloadDelegate(downloadMusicPack);
             AsyncCallback callback = new AsyncCallback(DownloadAsyncCallback);
             // BeginInvoke runs downloadMusicPack on a thread-pool thread. The delegate is passed
             // as the state so the callback can call EndInvoke on it.
-            IAsyncResult theResult = RemoteSyncDel.BeginInvoke(1000, out iThread, callback, RemoteSyncDel);
-            this.IaResult = theResult;           
+            this.IaResult = downloadDel.BeginInvoke(1000, out iThread, callback, downloadDel);
 
         }
         #endregion
@@ -487,7 +486,7 @@ namespace TaggOffline.Pages
             // CloseWindow has set closeFlag, or when Windows is shutting down.
             if (this.closeFlag == false)
             {
-                FormClosingEventArgs arg = e as FormClosingEventArgs;
+                FormClosingEventArgs arg = e;
                 if (arg != null)
                 {
                     if (arg.CloseReason != CloseReason.WindowsShutDown)
