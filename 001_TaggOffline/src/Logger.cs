@@ -15,8 +15,8 @@ namespace TaggOffline
             // same time.
             lock (syncRoot)
             {
-                string sDir = Application.StartupPath + "/log.txt";
-                StreamWriter m_log = new StreamWriter(sDir, true);
+                string logFilePath = Application.StartupPath + "/log.txt";
+                StreamWriter m_log = new StreamWriter(logFilePath, true);
                 m_log.WriteLine(">>" + message);
                 m_log.Flush();
                 m_log.Close();

@@ -32,8 +32,7 @@ namespace TaggOffline.Common
                     // afterwards.
                     if (httpWebResponse.StatusCode != HttpStatusCode.OK)
                     {
-                        string str = GetValueFromResource("mconnectedToServer", "Ellelia encountered problem in connecting to server.The internet connectivity has been lost OR may be the website is temporarily unavailable.");
-                        MessageBox.Show(str, "Ellelia");
+                        MessageBox.Show(GetValueFromResource("mconnectedToServer", "Ellelia encountered problem in connecting to server.The internet connectivity has been lost OR may be the website is temporarily unavailable."), "Ellelia");
                     }
 
                     using (var dataStream = httpWebResponse.GetResponseStream())

@@ -33,8 +33,7 @@ namespace TaggOffline.Common
                 objProcess.Start();
                 // This lowers the priority of this process, not the priority of the tool. The
                 // lower priority stays in effect after the method returns.
-                Process p = Process.GetCurrentProcess();
-                p.PriorityClass = ProcessPriorityClass.BelowNormal;
+                Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.BelowNormal;
                 // Polls every 10 ms and pumps the message loop so the form stays responsive.
                 // Re-entrant UI events can therefore run while the tool is still working.
                 while (!objProcess.HasExited)
@@ -116,8 +115,7 @@ namespace TaggOffline.Common
                 objProcess.StartInfo.RedirectStandardOutput = false;
                 objProcess.StartInfo.RedirectStandardError = false;
                 objProcess.Start();
-                Process p = Process.GetCurrentProcess();
-                p.PriorityClass = ProcessPriorityClass.BelowNormal; 
+                Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.BelowNormal; 
                 while (!objProcess.HasExited)
                 {
                     Thread.Sleep(10);
@@ -157,8 +155,7 @@ namespace TaggOffline.Common
                 objProcess.StartInfo.RedirectStandardOutput = false;
                 objProcess.StartInfo.RedirectStandardError = false;
                 objProcess.Start();
-                Process p = Process.GetCurrentProcess();
-                p.PriorityClass = ProcessPriorityClass.BelowNormal; 
+                Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.BelowNormal; 
                 while (!objProcess.HasExited)
                 {
                     Thread.Sleep(10);
@@ -196,8 +193,7 @@ namespace TaggOffline.Common
                 objProcess.StartInfo.RedirectStandardOutput = false;
                 objProcess.StartInfo.RedirectStandardError = false;
                 objProcess.Start();
-                Process p = Process.GetCurrentProcess();
-                p.PriorityClass = ProcessPriorityClass.BelowNormal; 
+                Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.BelowNormal; 
                 while (!objProcess.HasExited)
                 {
                     Thread.Sleep(10);
@@ -280,8 +276,7 @@ namespace TaggOffline.Common
                 objProcess.StartInfo.RedirectStandardOutput = false;
                 objProcess.StartInfo.RedirectStandardError = false;
                 objProcess.Start();
-                Process p = Process.GetCurrentProcess();
-                p.PriorityClass = ProcessPriorityClass.BelowNormal; 
+                Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.BelowNormal; 
                 while (!objProcess.HasExited)
                 {
                     Thread.Sleep(10);
@@ -361,7 +356,7 @@ namespace TaggOffline.Common
                     // length, signed as requested minus rounded. For example, 2600 ms gives -400
                     // and 2400 ms gives +400.
                     if ((LengthTrim % 1000) < 500)
-                        Program.TrimDiffTot = -Convert.ToInt32(Length * 1000 - LengthTrim);
+                        Program.TrimDiffTot = -(Length * 1000 - LengthTrim);
                     else
                         Program.TrimDiffTot = LengthTrim - Length * 1000;
 

@@ -89,9 +89,9 @@ namespace TaggOffline.Common
                         UtilityFunctions f = new UtilityFunctions();
                         // A numeric TCON such as "17" maps through the genre list; any other text
                         // like "(17)Rock" keeps what follows the last ')', giving "Rock".
-                        position = f.isNumeric(Genre);
+                        position = f.DigitsToNumber(Genre);
                         // The bound 126 limits indexing to the first 126 entries; a negative
-                        // result from isNumeric falls through to the parenthesis handling.
+                        // result from DigitsToNumber falls through to the parenthesis handling.
                         if (position >= 0 && position < 126)
                         {
                             Genre = UtilityFunctions.GetGenre()[position];

@@ -30,9 +30,9 @@ namespace TaggOffline.Common
         {
             try
             {
-                System.Collections.Specialized.StringCollection Jg = new System.Collections.Specialized.StringCollection();
-                Jg.AddRange(_ElleliaGenre);
-                return Jg;
+                System.Collections.Specialized.StringCollection genres = new System.Collections.Specialized.StringCollection();
+                genres.AddRange(_ElleliaGenre);
+                return genres;
             }
             catch (Exception e)
             {
@@ -141,7 +141,7 @@ namespace TaggOffline.Common
                 // The flags start at zero, so when the wininet call fails, no proxy bit is set and
                 // the method returns false.
                 ConnectionState Conn = 0;
-                string status = InternetGetConnectedState(ref Conn, 0).ToString();
+                InternetGetConnectedState(ref Conn, 0);
                 // Conn is a [Flags] value, so the proxy bit is tested on its own. A connection
                 // that is both LAN and proxy still counts as proxy.
                 if ((Conn & ConnectionState.INTERNET_CONNECTION_PROXY) == ConnectionState.INTERNET_CONNECTION_PROXY)                           
@@ -165,10 +165,8 @@ namespace TaggOffline.Common
             {
                 bool ret = false;
                 ConnectionState Conn = 0;
-                // The bool result is compared through its text, "True" or "False". Only a true
-                // result from wininet leads to the ping check.
-                string state = InternetGetConnectedState(ref Conn, 0).ToString();
-                if (state == "True")
+                // Only a true result from wininet leads to the ping check.
+                if (InternetGetConnectedState(ref Conn, 0))
                     ret = isConnectionAvailable();
                 // When the ping check fails or is skipped, a DNS lookup is the fallback. If the
                 // name resolves, the result is true. A lookup failure throws and lands in the
@@ -416,12 +414,12 @@ namespace TaggOffline.Common
                     result = Program.system.getVersion(ref version);
                     ERRCHECK(result);
 
-                    // 0x42003 is the lowest FMOD version accepted. An older version only produces
+                    // FMOD.VERSION.number is the lowest FMOD version accepted. An older version only produces
                     // a warning and initialisation continues.
-                    if (version < 0x42003)
+                    if (version < FMOD.VERSION.number)
                     {
                         MessageBox.Show("Error!  You are using an old version of FMOD " + version.ToString("X") +
-                            ".  This program requires " + 0x42003.ToString("X") + ".");
+                            ".  This program requires " + FMOD.VERSION.number.ToString("X") + ".");
                     }
 
                     // Starts the system with 32 channels and default flags.
@@ -616,7 +614,7 @@ namespace TaggOffline.Common
         public string[] GetFileList(string url)
         {
             StringBuilder fileLists = new StringBuilder();
-            FtpWebRequest tfp = null;
+            FtpWebRequest ftpRequest = null;
             WebResponse response = null;
             StreamReader reader = null;
             // With DownloadPackFlag off, the method returns an array holding one empty string, not
@@ -629,15 +627,15 @@ namespace TaggOffline.Common
                         return fileLists.ToString().Split('\n');
             try
             {
-                tfp = (FtpWebRequest)WebRequest.Create(new Uri(url));
+                ftpRequest = (FtpWebRequest)WebRequest.Create(new Uri(url));
                 // A directory listing is text, so ASCII mode is used. Passive mode is set, and
                 // KeepAlive off closes the control connection after each listing.
-                tfp.UseBinary = false;
-                tfp.KeepAlive = false;
-                tfp.UsePassive = true;
-                tfp.Credentials = new NetworkCredential("<ftp-user>", "<ftp-password>");
-                tfp.Method = WebRequestMethods.Ftp.ListDirectory;
-                response = tfp.GetResponse();
+                ftpRequest.UseBinary = false;
+                ftpRequest.KeepAlive = false;
+                ftpRequest.UsePassive = true;
+                ftpRequest.Credentials = new NetworkCredential("<ftp-user>", "<ftp-password>");
+                ftpRequest.Method = WebRequestMethods.Ftp.ListDirectory;
+                response = ftpRequest.GetResponse();
                 reader = new StreamReader(response.GetResponseStream());
                 string line = reader.ReadLine();
                 while (line != null)
@@ -709,7 +707,7 @@ namespace TaggOffline.Common
                 // 2048-byte blocks are copied until Read returns 0 at end of stream.
                 long totalLength = response.ContentLength;
                 int buffSize = 1024 * 2;
-                Byte[] buffer = new Byte[1024 * 2];
+                Byte[] buffer = new Byte[buffSize];
                 int readCount = strResponse.Read(buffer, 0, buffSize);
                 long iteration = 0;
                 while (readCount > 0)
@@ -755,7 +753,7 @@ namespace TaggOffline.Common
         public string SpecialCharRep(string strToChk)
         {
             int indx = 0;
-            int sIndx = 0;
+            int strLength = 0;
             bool stage = false;
             string mysubstr = "";
             string newstr = "";
@@ -765,15 +763,15 @@ namespace TaggOffline.Common
             if (!string.IsNullOrEmpty(strToChk))
             {
                 mysubstr = strToChk;
-                sIndx = strToChk.Length;
+                strLength = strToChk.Length;
                 indx = mysubstr.IndexOf("\\");
                 if (indx > -1)
                 {
                     stage = true;
                     newstr += mysubstr.Substring(0, indx);
-                    if (sIndx != indx)
+                    if (strLength != indx)
                     {
-                        mysubstr = mysubstr.Substring(indx, (sIndx - indx));
+                        mysubstr = mysubstr.Substring(indx, (strLength - indx));
                     }
                     else
                     {
@@ -815,7 +813,7 @@ namespace TaggOffline.Common
         /// Returns -1 when there are no digits. More than ten digits overflow int.Parse, which
         /// throws.
         /// </summary>
-        public int isNumeric(string input)
+        public int DigitsToNumber(string input)
         {
             string numstr = "";
             int chno = -1;

@@ -32,15 +32,13 @@ namespace TaggOffline
             
             CurrentVersion = GetCurrentApplicationVersion();
             NewVersion = GetNewApplicationVersion();
-            IsConnetAvailable = (NewVersion == 0);
-            if (IsConnetAvailable)
+            if (NewVersion == 0)
             {
                 //Web service not accessed sucessfully                
                 return true;
             }
             //Check for latest Zennetec Version
-            IsConnetAvailable = (CurrentVersion >= NewVersion);
-            if (!IsConnetAvailable) //Current version is old.
+            if (CurrentVersion < NewVersion) //Current version is old.
             {
                 //Here we need to down load latest version.
                 return false;

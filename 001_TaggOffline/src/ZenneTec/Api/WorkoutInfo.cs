@@ -31,8 +31,7 @@ namespace TaggOffline.Api
             {
                 string api = "http://www.workouts.example/webservices/GetWorkoutByQueueId.php";
                 XmlDataDocument xmld = new XmlDataDocument();
-                DataSet xmlDS = xmld.DataSet;
-                xmlDS.ReadXml(api + "?queueID=" + EncodeQueryValue(queueID));
+                xmld.DataSet.ReadXml(api + "?queueID=" + EncodeQueryValue(queueID));
                 dataSet = new DataSet("dsWorkouts");
                 dataSet = xmld.DataSet;
             }
@@ -60,8 +59,7 @@ namespace TaggOffline.Api
             {
                 string api = ConfigurationManager.AppSettings["GetWorkoutInQueue_api"].ToString();
                 XmlDataDocument xmld = new XmlDataDocument();
-                DataSet xmlDS = xmld.DataSet;
-                xmlDS.ReadXml(api + "?username=" + EncodeQueryValue(userName) + "&password=" + EncodeQueryValue(password));
+                xmld.DataSet.ReadXml(api + "?username=" + EncodeQueryValue(userName) + "&password=" + EncodeQueryValue(password));
                 dataSet = new DataSet("dsWorkouts");
                 dataSet = xmld.DataSet;
             }
@@ -88,8 +86,7 @@ namespace TaggOffline.Api
             {
                 string api = "http://www.workouts.example/webservices/GetAllWorkoutInQueue.php";
                 XmlDataDocument xmld = new XmlDataDocument();
-                DataSet xmlDS = xmld.DataSet;
-                xmlDS.ReadXml(api + "?username=" + EncodeQueryValue(userName) + "&lang_id=" + EncodeQueryValue(langId));
+                xmld.DataSet.ReadXml(api + "?username=" + EncodeQueryValue(userName) + "&lang_id=" + EncodeQueryValue(langId));
                 dataSet = new DataSet("dsWorkouts");
                 dataSet = xmld.DataSet;
             }
