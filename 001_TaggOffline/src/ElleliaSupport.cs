@@ -28,26 +28,26 @@ namespace TaggOffline
             string sSoftwareInfo = "";
             string sAntiVirus = "";
             string sItunesInfo = "";
-            string supportTo = "support@vendor.example";
-            string supportFrom = Program.UserName;
+            string supportFrom = "support@vendor.example";
+            string supportTo = Program.UserName;
             string supportCc = "";
             string supportBcc = "";
             string supportSubject = "Nous avons bien recu votre message";
             string message = "";
 
 
-            if (supportFrom == "")
+            if (supportTo == "")
                 return;
             supportSubject = userMessage;
             if (ConfigurationManager.AppSettings["supportEmailFrom"] != null)
             {
-                supportTo = ConfigurationManager.AppSettings["supportEmailFrom"].ToString();
+                supportFrom = ConfigurationManager.AppSettings["supportEmailFrom"].ToString();
             }
 
             if (ConfigurationManager.AppSettings["supportEmailTo"] != null)
             {
                 if (ConfigurationManager.AppSettings["supportEmailTo"].ToString() != "")
-                    supportFrom = ConfigurationManager.AppSettings["supportEmailTo"].ToString();
+                    supportTo = ConfigurationManager.AppSettings["supportEmailTo"].ToString();
             }
             if (ConfigurationManager.AppSettings["supportEmailCc"] != null)
             {
@@ -65,7 +65,7 @@ namespace TaggOffline
             sItunesInfo = GetItunesInfo();
             // The body sections appear in this order, each framed by its own banner lines.
             message = sUserInfo + sSoftwareInfo + sSystemInfo + sAntiVirus + sItunesInfo+ userMessage;
-            if (SendMail(supportTo, supportFrom, supportCc, supportBcc, supportSubject, message))
+            if (SendMail(supportFrom, supportTo, supportCc, supportBcc, supportSubject, message))
             {
                 System.Windows.Forms.MessageBox.Show(statusMsg, "Ellelia");
             }
@@ -97,12 +97,12 @@ namespace TaggOffline
             // Queries the SecurityCenter WMI namespace on this machine by name. "False" is also
             // reported when the query fails, so it doesn't separate "no antivirus" from "couldn't
             // ask".
-            String ComputerName = "\\\\" + Environment.MachineName + "\\root\\SecurityCenter";
+            String wmiScope = "\\\\" + Environment.MachineName + "\\root\\SecurityCenter";
 
             try
             {
                 System.Management.ManagementObjectSearcher Query = new System.Management.ManagementObjectSearcher(
-                    ComputerName, "SELECT * FROM AntivirusProduct");
+                    wmiScope, "SELECT * FROM AntivirusProduct");
 
                 System.Management.ManagementObjectCollection instances = Query.Get();
 

@@ -27,7 +27,7 @@ namespace TaggOffline
         public PictureBox btnLogin;
 		string ErrMsg ="";
 		TaggOffline.Api.UserInfo user = new TaggOffline.Api.UserInfo();
-		public bool connectedToServer = false;
+		public bool connectionFailed = false;
         private System.ComponentModel.IContainer components = null;
 
 		public Login()
@@ -39,7 +39,7 @@ namespace TaggOffline
         private void Login_Load(object sender, System.EventArgs e)
         {
             tbPassword.PasswordChar = '●';
-            addliag(this.Controls);
+            LocalizeControls(this.Controls);
             ErrMsg = GetValueFromResource("msgInvalidUsernamePwd", "Please enter the correct Username / Password combination!");
             this.Text = GetValueFromResource("Login.Text", "Log in to Ellelia");
             Program.LoginFlag = true;
@@ -54,9 +54,7 @@ namespace TaggOffline
 				theUsername = tbUsername.Text;			
 				thePassword = tbPassword.Text;
 
-				bool authResult=AuthenticateUser(theUsername,thePassword);
-
-				if (authResult) 
+				if (AuthenticateUser(theUsername,thePassword)) 
 				{
                     Login.SetUserLoggedIn(theUsername);
 					Program.IsLogged = true;					
@@ -176,7 +174,7 @@ namespace TaggOffline
 				}
 				else if(result == null)
 				{
-					connectedToServer = true;
+					connectionFailed = true;
                 string Message=GetValueFromResource("mconnectedToServer","Ellelia encountered problem in connecting to server.The internet connectivity has been lost OR may be the website is temporarily unavailable.");				
                     System.Windows.Forms.MessageBox.Show(Message,"Ellelia");			
 				}				
@@ -214,7 +212,7 @@ namespace TaggOffline
             string URL = System.Configuration.ConfigurationManager.AppSettings["userRegistrationUrl"].ToString();
             System.Diagnostics.Process.Start(URL);           
         }
-        private void addliag(System.Windows.Forms.Control.ControlCollection cts)
+        private void LocalizeControls(System.Windows.Forms.Control.ControlCollection cts)
         {
 
             foreach (System.Windows.Forms.Control c in cts)
@@ -223,7 +221,7 @@ namespace TaggOffline
                 string culture = System.Globalization.CultureInfo.CurrentCulture.Name;
                 System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Login));
                 resources.ApplyResources(c, c.Name, new System.Globalization.CultureInfo(culture));
-                if (c.Controls.Count > 0) addliag(c.Controls);
+                if (c.Controls.Count > 0) LocalizeControls(c.Controls);
 
             }
 

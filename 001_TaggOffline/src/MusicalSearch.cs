@@ -54,7 +54,7 @@ namespace TaggOffline
             try
             {
                 //set regional
-                addliag(this.Controls);
+                LocalizeControls(this.Controls);
 
                 //get value from resource
                 lbltitle.Text = GetValueFromResource("lblTitleText", "Select folders that contains \n your music files:");
@@ -149,11 +149,11 @@ namespace TaggOffline
         {
             Program.searchFormLoadFlag = true;
             SearchDelegate sd = new SearchDelegate(SearchMusicFiles);
-            Int32 iEachThreadTime;
+            Int32 execThreadId;
             AsyncCallback CallBack = new AsyncCallback(SearchAsyncCallback);
             // The scan runs on a thread-pool thread through the delegate's BeginInvoke; the
             // delegate itself is passed as state so the callback can call EndInvoke on it.
-            IAsyncResult ar = sd.BeginInvoke(1000, out iEachThreadTime, CallBack, sd);
+            IAsyncResult ar = sd.BeginInvoke(1000, out execThreadId, CallBack, sd);
             // The form is hidden rather than closed, so its controls remain alive while the
             // background scan reads them.
             this.Visible = false;
@@ -168,12 +168,12 @@ namespace TaggOffline
 
         public void SearchAsyncCallback(IAsyncResult ar)
         {
-            Int32 iEachThreadTime;
+            Int32 execThreadId;
             SearchDelegate sd = (SearchDelegate)ar.AsyncState;
             AsyncCallback CallBack = new AsyncCallback(SearchAsyncCallback);
             // EndInvoke is required to finish the asynchronous call, and it rethrows any exception
             // that escaped SearchMusicFiles.
-            string sRet = sd.EndInvoke(out iEachThreadTime, ar);
+            string sRet = sd.EndInvoke(out execThreadId, ar);
             if (ar.IsCompleted)
             {
             }
@@ -251,7 +251,7 @@ namespace TaggOffline
             this.Close();
         }
 
-        private void addliag(Control.ControlCollection cts)
+        private void LocalizeControls(Control.ControlCollection cts)
         {
 
             foreach (System.Windows.Forms.Control ctl in cts)
@@ -263,7 +263,7 @@ namespace TaggOffline
                 resources.ApplyResources(ctl, ctl.Name, new System.Globalization.CultureInfo(culture));
 
                 if (ctl.Controls.Count > 0)
-                    addliag(ctl.Controls);
+                    LocalizeControls(ctl.Controls);
             }
         }
 

@@ -89,8 +89,7 @@ namespace TaggOffline
                 Logger.Log("\n Os sversion = " + Environment.OSVersion.Version + "\n");
                 Logger.Log(" \n xp platform id= " + PlatformID.Win32NT + "\n");
 
-                string[] arguments = Environment.GetCommandLineArgs();
-                foreach (string commandArg in arguments)
+                foreach (string commandArg in Environment.GetCommandLineArgs())
                 {
                     // An argument of the form /u=path, with the switch matched case-insensitively,
                     // starts msiexec on that path and ends Main before any window is shown.
@@ -321,14 +320,14 @@ namespace TaggOffline
                     directoryVocal.Attributes = FileAttributes.Hidden;
 
                 FolderPath = Application.StartupPath + "\\TAGOfflineDB.db";
-                FileInfo fInfo = new FileInfo(FolderPath);
-                if (fInfo.Exists)
-                    fInfo.Attributes = FileAttributes.Hidden;
+                FileInfo dbFileInfo = new FileInfo(FolderPath);
+                if (dbFileInfo.Exists)
+                    dbFileInfo.Attributes = FileAttributes.Hidden;
 
                 FolderPath = Application.StartupPath + "\\log.txt";
-                FileInfo fInfo1 = new FileInfo(FolderPath);
-                if (fInfo1.Exists)
-                    fInfo1.Attributes = FileAttributes.Hidden;
+                FileInfo logFileInfo = new FileInfo(FolderPath);
+                if (logFileInfo.Exists)
+                    logFileInfo.Attributes = FileAttributes.Hidden;
             }
             catch (Exception ex)
             {
@@ -371,18 +370,18 @@ namespace TaggOffline
             try
             {
                 objID3Info = new MP3ID3TAG.ID3Info(FilePath, true);
-                string Version;
+                string artist;
 
-                Version = "";
-                Version = objID3Info.ID3v2Info.GetTextFrame("TPE1");
+                artist = "";
+                artist = objID3Info.ID3v2Info.GetTextFrame("TPE1");
                 // Falls back to the ID3v1 artist only for an empty string; a null from the v2
                 // frame is kept.
-                if (Version == "")
-                    Version = objID3Info.ID3v1Info.Artist;
+                if (artist == "")
+                    artist = objID3Info.ID3v1Info.Artist;
 
-                if (Version != "" && Version != null)
+                if (artist != "" && artist != null)
                 {
-                    if (Version.ToLower() == "ellelia")
+                    if (artist.ToLower() == "ellelia")
                         return false;                    
                 }
             }

@@ -158,7 +158,7 @@ namespace AutoUpdate
 
         private void SplashScreen_Load(object sender, System.EventArgs e)
         {
-            addliag(this.Controls);
+            LocalizeControls(this.Controls);
 
             timer1.Start();
 
@@ -230,7 +230,7 @@ namespace AutoUpdate
         }
 
 
-        private void addliag(Control.ControlCollection cts)
+        private void LocalizeControls(Control.ControlCollection cts)
         {
             foreach (Control ct in cts)
             {
@@ -240,7 +240,7 @@ namespace AutoUpdate
                 resources.ApplyResources(ct, ct.Name, new System.Globalization.CultureInfo(cultureCodeText));
 
                 if (ct.Controls.Count > 0)
-                    addliag(ct.Controls);
+                    LocalizeControls(ct.Controls);
             }
         }
 
