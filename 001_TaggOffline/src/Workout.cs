@@ -51,7 +51,7 @@ namespace TaggOffline
 		/// This caches the ambient FileInfo list for GetRandomFileFromDir for the life of the
 		/// instance.
 		/// </summary>
-		private ArrayList al = new ArrayList();
+		private ArrayList ambientFiles = new ArrayList();
 		TaggOffline.Api.WorkoutInfo workout = new TaggOffline.Api.WorkoutInfo();
 		string MP3PATH="";
 		public Workout()
@@ -129,8 +129,7 @@ namespace TaggOffline
 				// MP3PATH must be set before this check, because the drive letter is taken from
 				// it. If the registry read threw, MP3PATH keeps its previous value, which is empty
 				// on a fresh instance.
-				bool isEnoughSpace=IsEnoughDiskSpace();
-				if(!isEnoughSpace)
+				if(!IsEnoughDiskSpace())
 				{
 					Program.workoutIdleFlag = true;
 					// The run ends here without any server status update, so the queue entry stays
@@ -318,8 +317,7 @@ namespace TaggOffline
 			}
 			try
 			{
-				string msgMixingStr = GetValueFromResource("msgMixing", "Mixing vocals with background songs...");
-				Program.workoutStatus = msgMixingStr;
+				Program.workoutStatus = GetValueFromResource("msgMixing", "Mixing vocals with background songs...");
 				Logger.Log("mixing vocals with background songs..... ");
 				Logger.Log("starttime = " + DateTime.Now + " \n");
 				startTime = DateTime.Now;
@@ -379,8 +377,7 @@ namespace TaggOffline
 				// VocalType "1" writes the mp3 with a "_no_comments" suffix; the lookups below use the
 				// name actually written.
 				string mp3Name = Program.workoutName.Replace(":", " ") + (Program.VocalType == "1" ? "_no_comments" : "") + ".mp3";
-				string msgMp3ConvStr = GetValueFromResource("msgMp3conversion", "MP3 conversion in progress..");
-				Program.workoutStatus = msgMp3ConvStr;
+				Program.workoutStatus = GetValueFromResource("msgMp3conversion", "MP3 conversion in progress..");
 				try
 				{
 					Logger.Log("mp3 conversion starts..... ");
@@ -454,8 +451,7 @@ namespace TaggOffline
 					Logger.Log("\n Error in updating the ID3 tag info :\n");
 					Logger.Log("\n Error:" + ex.ToString());
 				}
-				string msgMp3GenerationStr = GetValueFromResource("msgMp3GenerationCompleted", "Workout MP3 generation is completed.");
-				Program.workoutStatus = msgMp3GenerationStr;
+				Program.workoutStatus = GetValueFromResource("msgMp3GenerationCompleted", "Workout MP3 generation is completed.");
 				// The page flag and the idle flag are set before the server update, so the usage
 				// update below depends only on the login.
 				Program.showWorkoutPage = "true";
@@ -482,8 +478,7 @@ namespace TaggOffline
 					{
 						// Without the mp3 no server status is sent, and the method returns after
 						// the message.
-						string msgWrkoutGenFailedStr = GetValueFromResource("msgGenerationFailed", "workout generation failed.");
-						System.Windows.Forms.MessageBox.Show(msgWrkoutGenFailedStr, "Ellelia");
+						System.Windows.Forms.MessageBox.Show(GetValueFromResource("msgGenerationFailed", "workout generation failed."), "Ellelia");
 						return;
 					}
 				}
@@ -587,7 +582,7 @@ namespace TaggOffline
 		/// Used to Generate the Vocals
 		/// Initially reteives the vocal info of the workout
 		/// then it takes the intro vocal and then reads each vocal element and apply the required silence by calling
-		/// bpad and Trim the vocals using soundex.exe ConvertToWav,IncreaseVolume,PadSilence,getDuration and Concatenate
+		/// bpad and Trim the vocals using sox.exe ConvertToWav,IncreaseVolume,PadSilence,getDuration and Concatenate
 		/// functions
 		/// The vocal is ended with the Outro vocals and again apply the required pads and Trim
 		/// and generates the vocal.wav file under the "Vocals" folder.
@@ -600,8 +595,7 @@ namespace TaggOffline
 			Logger.Log("starttime = " + DateTime.Now + " \n");
 			DateTime startTime = DateTime.Now;
 
-			string msgProVoc=GetValueFromResource("msgProVocals","Processing vocals...");
-			Program.workoutStatus = msgProVoc;
+			Program.workoutStatus = GetValueFromResource("msgProVocals","Processing vocals...");
 			string userLangauge=Program.UserLanguage.ToLower();
 			// The clip URLs are built from the configured base plus the lower-case language and a
 			// slash.
@@ -623,7 +617,7 @@ namespace TaggOffline
 			// positions for the gap arithmetic to hold.
 			DataTable dtVoc=dsVocElement.Tables["VocalElement"];
 			DataRow[] drVoc=dtVoc.Select();
-			string Volset="";
+			string vocalFiles="";
 			int Add_Start_Pos = 0;
 			int cnt = 1;
 			int Duration=0;
@@ -654,7 +648,7 @@ namespace TaggOffline
 				// its path heads the concatenation list.
 				string IntroVocalPath=GenerateIntroVocals();
 				if(IntroVocalPath!="")
-					 Volset=Volset+ " \"" + IntroVocalPath + " \"";
+					 vocalFiles=vocalFiles+ " \"" + IntroVocalPath + " \"";
 
 				/// <summary>
 				/// /Read all the vocals present in the vocal element dataset and apply pads and trims accordingly
@@ -762,7 +756,7 @@ namespace TaggOffline
 							// later scheduled clips still measure their gap correctly. Duration
 							// here is still the previous clip's length, because it is only re-read
 							// further down.
-							Add_Start_Pos=Add_Start_Pos+Convert.ToInt32(Duration);
+							Add_Start_Pos=Add_Start_Pos+Duration;
 						}
 						else
 						{
@@ -777,7 +771,7 @@ namespace TaggOffline
 								// start plus the previous clip's length. For example, startPos =
 								// 30 s, previous start = 20,000 ms and previous clip = 4,300 ms
 								// give 30,000 - 24,300 = 5,700 ms.
-								Remain = Convert.ToInt32(row["startPos"])*1000-(Add_Start_Pos+Convert.ToInt32(Duration));
+								Remain = Convert.ToInt32(row["startPos"])*1000-(Add_Start_Pos+Duration);
 								// Skip_Rounding carries the error from the previous whole-second
 								// rounding, so the rounding errors do not pile up over many clips.
 								// In the example above, 5,700 ms rounds to a 6 s pad and leaves
@@ -817,7 +811,7 @@ namespace TaggOffline
 						{
 							// Clips whose padding step failed are left out of the concatenation,
 							// while their timing has already been counted.
-							Volset=Volset +" \""+tempFolderPath + @"\Vocals\temp\" + cnt + "_Pad.wav\"";									
+							vocalFiles=vocalFiles +" \""+tempFolderPath + @"\Vocals\temp\" + cnt + "_Pad.wav\"";									
 						}
 						// Duration is read from the original mp3, not the padded wav, so the
 						// padding is not counted as clip length.
@@ -897,7 +891,7 @@ namespace TaggOffline
 						oSox.ConvertingSamplerate(tempFolderPath + @"\Vocals\temp\" + saveWholeVocalName + "temp.wav",tempFolderPath + @"\Vocals\temp\" + saveWholeVocalName + "SR.wav");
 						if(File.Exists(tempFolderPath + @"\Vocals\temp\" + saveWholeVocalName + "SR.wav"))
 						{
-							Volset=Volset+" \""+tempFolderPath + @"\Vocals\temp\" + saveWholeVocalName + "SR.wav\"";									
+							vocalFiles=vocalFiles+" \""+tempFolderPath + @"\Vocals\temp\" + saveWholeVocalName + "SR.wav\"";									
 						}
 
 					}
@@ -917,20 +911,20 @@ namespace TaggOffline
 				///  After running all the vocal element create a temp.wav file that consolidates all the vocals so far as well as the pads
 				///  Use the time generated in the ouput of getDuration() to apply Pad after the outro vocal.
 				/// </summary>
-				int addtiIntro=Add_Start_Pos;
+				int lastVocalStartPos=Add_Start_Pos;
 				if(!Directory.Exists(tempFolderPath + @"\workout\"))
 					Directory.CreateDirectory(tempFolderPath + @"\workout\");
 				try
 				{
 					// The outro is timed from the end of the last scheduled vocal, passed as
-					// addtiitro.
-					string OuVo=GenerateOutroVocals(addtiIntro);
-					if(OuVo!="")
-						Volset=Volset+" \""+OuVo + " \"";
+					// lastVocalStartPos.
+					string OutroVocalPath=GenerateOutroVocals(lastVocalStartPos);
+					if(OutroVocalPath!="")
+						vocalFiles=vocalFiles+" \""+OutroVocalPath + " \"";
 					try
 					{
 						Logger.Log("\n Outro Vocal names starts here :\n");
-						Logger.Log(Volset);
+						Logger.Log(vocalFiles);
 						Logger.Log("\n Outro Vocal names ends here :\n");
 					}
 					catch (Exception ex)
@@ -943,13 +937,13 @@ namespace TaggOffline
 					Logger.Log("\n Error:" + ex.ToString());
 				}
 				// The last quoted path is the output of the concatenation, vocals.wav.
-				Volset=Volset+ " \""+tempFolderPath + @"\Vocals\vocals.wav""";
+				vocalFiles=vocalFiles+ " \""+tempFolderPath + @"\Vocals\vocals.wav""";
 				try
 				{
 					/// <summary>
 					/// using single function call we create the vocals.wav by concatenating the vocals together.
 					/// </summary>
-					oSox.Concatenate(Volset);
+					oSox.Concatenate(vocalFiles);
 					if(!File.Exists(tempFolderPath + @"\Vocals\vocals.wav"))
 						Logger.Log("\n Vocals.wav not generated \n");
 				}
@@ -993,7 +987,7 @@ namespace TaggOffline
 			
 			string vocalFiles="";
 			string vocaltxttemp="";
-			int IntroPadDuration=0;
+			int clipDuration=0;
 			int Remain=0;
 			int Skip_Rounding=0;
 			int padDuration=0;
@@ -1014,20 +1008,20 @@ namespace TaggOffline
 					oSox.ConvertToWav(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle.mp3",tempFolderPath + @"\Vocals\temp\" + @"Jingle.mp3.wav");
 					oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + @"Jingle.mp3.wav",tempFolderPath + @"\Vocals\temp\" + @"Jingle.wav");
 					vocaltxttemp=tempFolderPath + @"\Vocals\temp\" + @"Jingle.mp3.wav";
-					IntroPadDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle.mp3");
+					clipDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle.mp3");
 
 					oSox.PadSilence(tempFolderPath + @"\Vocals\temp\Jingle.wav",tempFolderPath + @"\Vocals\temp\Jingle_Pad.wav",5,0);
 					if(File.Exists(tempFolderPath + @"\Vocals\temp\" + @"Jingle.wav"))
 						File.Delete(tempFolderPath + @"\Vocals\temp\" + @"Jingle.wav");
 					// The intro is built in fixed slots. The jingle gets 5 s of silence after it,
 					// so it occupies 5,000 ms plus its own length.
-					TotalDuration=5000 + Convert.ToInt32(IntroPadDuration);
+					TotalDuration=5000 + clipDuration;
 
 					// The jingle slot is meant to fill the first 10 s. For example, a 3,200 ms
 					// jingle leaves 10,000 - 8,200 = 1,800 ms, which rounds to a 2 s pad placed
 					// after the workout-number clip, with -200 ms carried over. A jingle longer
 					// than 5 s makes Remain negative and rounds to a pad of 0 or less.
-					Remain=10000-(5000 + Convert.ToInt32(IntroPadDuration));
+					Remain=10000-(5000 + clipDuration);
 					Remain=Remain+Skip_Rounding;
 					Decimal Fraction=Convert.ToDecimal(Remain * 0.001);
 					padDuration=Convert.ToInt32(Math.Round(Fraction,0));
@@ -1069,7 +1063,7 @@ namespace TaggOffline
 
 					oSox.ConvertToWav(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\workout"+Program.workoutNumber+".mp3",tempFolderPath + @"\Vocals\temp\" + @"workout"+Program.workoutNumber+".mp3.wav");
 					vocaltxttemp=tempFolderPath + @"\Vocals\temp\" + @"workout"+Program.workoutNumber+".mp3.wav";
-					IntroPadDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\workout"+Program.workoutNumber+".mp3");
+					clipDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\workout"+Program.workoutNumber+".mp3");
 					oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + @"workout"+Program.workoutNumber+".mp3.wav",tempFolderPath + @"\Vocals\temp\" + @"workout"+Program.workoutNumber+".wav");
 
 					// The pad left over from the jingle slot is put after the workout-number clip,
@@ -1081,7 +1075,7 @@ namespace TaggOffline
 					// TotalDuration keeps a running total of everything placed in the intro so
 					// far, in milliseconds, including the padding. The closing clip uses it to
 					// fill the intro up to its fixed length.
-					TotalDuration=TotalDuration+IntroPadDuration+(padDuration*1000);
+					TotalDuration=TotalDuration+clipDuration+(padDuration*1000);
 					oSox.ConvertingSamplerate(tempFolderPath + @"\Vocals\temp\" + @"workout"+Program.workoutNumber+"_Pad.wav",tempFolderPath + @"\Vocals\temp\" + @"workout"+Program.workoutNumber+".wav");
 					if(File.Exists(tempFolderPath + @"\Vocals\temp\" + @"workout"+Program.workoutNumber+".wav"))
 					{
@@ -1115,8 +1109,8 @@ namespace TaggOffline
 					// This length is read from "<workoutId>.mp3" in the vocals folder rather than
 					// from tempvocfileName, so the two must name the same file for TotalDuration
 					// to be right.
-					IntroPadDuration = objUtil.getDuration(Application.StartupPath + "/Vocals/" + Program.UserLanguage.ToLower() + "/" + Program.workoutId + ".mp3");
-					TotalDuration=TotalDuration+IntroPadDuration;
+					clipDuration = objUtil.getDuration(Application.StartupPath + "/Vocals/" + Program.UserLanguage.ToLower() + "/" + Program.workoutId + ".mp3");
+					TotalDuration=TotalDuration+clipDuration;
 					// The pending pad goes to this clip only when the workout-number clip did not
 					// use it.
 					if(padDuration>0)
@@ -1154,8 +1148,8 @@ namespace TaggOffline
 						oSox.ConvertToWav(Application.StartupPath + "\\Vocals\\" + Program.UserLanguage.ToLower() + "\\" + trainingvocfileName,tempFolderPath + @"\Vocals\temp\" + trainingvocfileName + ".wav");
 						oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + trainingvocfileName + ".wav",tempFolderPath + @"\Vocals\temp\" + trainingvocfileName + "IV.wav");
 						vocaltxttemp=tempFolderPath + @"\Vocals\temp\" + trainingvocfileName + ".wav";
-						IntroPadDuration = objUtil.getDuration(Application.StartupPath + "\\Vocals\\" + Program.UserLanguage.ToLower() + "\\" + trainingvocfileName);
-						TotalDuration=TotalDuration+IntroPadDuration;
+						clipDuration = objUtil.getDuration(Application.StartupPath + "\\Vocals\\" + Program.UserLanguage.ToLower() + "\\" + trainingvocfileName);
+						TotalDuration=TotalDuration+clipDuration;
 						if(padDuration>0)
 						{
 							oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + trainingvocfileName + "IV.wav",tempFolderPath + @"\Vocals\temp\" + trainingvocfileName +"_Pad.wav",padDuration,0);
@@ -1189,8 +1183,8 @@ namespace TaggOffline
 
 				oSox.ConvertToWav(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\walking.mp3",tempFolderPath + @"\Vocals\temp\" + @"walking.mp3.wav");
 				oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + @"walking.mp3.wav",tempFolderPath + @"\Vocals\temp\" + @"walkingIV.wav");
-				IntroPadDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\walking.mp3");
-				TotalDuration=TotalDuration+IntroPadDuration;
+				clipDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\walking.mp3");
+				TotalDuration=TotalDuration+clipDuration;
 				if(padDuration>0)
 				{
 					oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + @"walkingIV.wav",tempFolderPath + @"\Vocals\temp\" + @"walking_Pad.wav",padDuration,0);
@@ -1333,8 +1327,7 @@ namespace TaggOffline
 				DataRow[]  drRow=dataSet.Tables[0].Select("Id='" + Program.Training_program_id + "'");
 				if(drRow.Length > 0)
 				{
-					DataRow newDR=drRow[0];
-					return Path.GetFileName(newDR["Mp3File"].ToString());
+					return Path.GetFileName(drRow[0]["Mp3File"].ToString());
 				}
 				
 			}
@@ -1359,8 +1352,7 @@ namespace TaggOffline
 				DataRow[]  drRow=dataSet.Tables[0].Select("Id='" + Program.workoutId + "'");
 				if(drRow.Length > 0)
 				{
-					DataRow newDR=drRow[0];
-					return Path.GetFileName(newDR["Mp3File"].ToString());
+					return Path.GetFileName(drRow[0]["Mp3File"].ToString());
 				}
 				
 			}
@@ -1376,9 +1368,9 @@ namespace TaggOffline
 		/// <summary>
 		/// Determines the closing vocals and generates the Outro.wav file
 		/// </summary>
-		/// <param name="addtiitro"></param>
+		/// <param name="lastVocalStartPos"></param>
 		/// <returns></returns>
-		private string GenerateOutroVocals(int addtiitro)
+		private string GenerateOutroVocals(int lastVocalStartPos)
 		{
 			string vocalFiles="";
 			string userLangauge=Program.UserLanguage.ToLower();
@@ -1386,26 +1378,26 @@ namespace TaggOffline
 
 
 			Common.UtilityFunctions objUtil=new Common.UtilityFunctions();
-			// The inner Convert.ToInt32 makes this an integer division, so padDuration already
+			// The division is done in integers, so padDuration already
 			// holds whole seconds before it is stored as a decimal, and the Math.Round below
-			// leaves it unchanged. For example, a 45-minute workout with addtiitro = 2,642,500 ms
+			// leaves it unchanged. For example, a 45-minute workout with lastVocalStartPos = 2,642,500 ms
 			// gives (2,700,000 - 2,642,500) / 1000 = 57, and the 500 ms remainder is dropped. The
 			// result is the number of seconds between where the vocal track ends and the end of
 			// the workout, and it becomes the silence padded after the closing jingle.
-			decimal padDuration = Convert.ToInt32((Convert.ToInt32(Program.workoutTime)*60*1000)-addtiitro)/1000;
+			decimal padDuration = ((Convert.ToInt32(Program.workoutTime)*60*1000)-lastVocalStartPos)/1000;
 			decimal roundDuration=Math.Round(padDuration);
 			try
 			{
 				Logger.Log("\n------------------GenerateOutroVocals---------------------:\n");
 				Logger.Log("\nworkoutTime=" + Program.workoutTime + " \n");
-				Logger.Log("\naddtiitro=" + addtiitro + " \n");
+				Logger.Log("\naddtiitro=" + lastVocalStartPos + " \n");
 				Logger.Log("\npadDuration=" + padDuration + " \n");
 				Logger.Log("\nroundDuration=" + roundDuration + " \n");
 			}
 			catch (Exception ex)
 			{
 			}
-			int IntroPadDuration=0;
+			int clipDuration=0;
 			int Remain=0;
 			int Pad=0;
 			int OutoPadDuration=0;
@@ -1415,13 +1407,13 @@ namespace TaggOffline
 				objUtil.DownloadFileUsingFTP(downloadvoafilepath +"Jingle_End.mp3" ,Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End.mp3");
 			if(File.Exists(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End.mp3"))
 			{
-				IntroPadDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End.mp3");
+				clipDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End.mp3");
 				oSox.ConvertToWav(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End.mp3",tempFolderPath + @"\Vocals\temp\" + @"Jingle_End.mp3.wav");
 				oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + @"Jingle_End.mp3.wav",tempFolderPath + @"\Vocals\temp\" + @"Jingle_EndIV.wav");
 				// The closing jingle carries all of the silence up to the end of the workout, plus
 				// 5 extra seconds. OutoPadDuration counts this padding so that it can be removed
 				// again at the Ending_Next step.
-				OutoPadDuration=OutoPadDuration+IntroPadDuration+((Convert.ToInt32(roundDuration)+5)*1000);
+				OutoPadDuration=OutoPadDuration+clipDuration+((Convert.ToInt32(roundDuration)+5)*1000);
 				oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + @"Jingle_EndIV.wav",tempFolderPath + @"\Vocals\temp\" + @"Jingle_EndPad.mp3.wav",Convert.ToInt32(roundDuration)+5,0);
 				if(File.Exists(tempFolderPath + @"\Vocals\temp\" + @"Jingle_End.mp3.wav"))
 					File.Delete(tempFolderPath + @"\Vocals\temp\" + @"Jingle_End.mp3.wav");
@@ -1439,10 +1431,10 @@ namespace TaggOffline
 				objUtil.DownloadFileUsingFTP(downloadvoafilepath +"Jingle_End2.mp3" ,Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End2.mp3");
 			if(File.Exists(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End2.mp3"))
 			{
-				IntroPadDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End2.mp3");
+				clipDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End2.mp3");
 				oSox.ConvertToWav(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End2.mp3",tempFolderPath + @"\Vocals\temp\" + @"Jingle_End2.mp3.wav");
 				oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + @"Jingle_End2.mp3.wav",tempFolderPath + @"\Vocals\temp\" + @"Jingle_End2IV.wav");
-				OutoPadDuration=OutoPadDuration+IntroPadDuration;
+				OutoPadDuration=OutoPadDuration+clipDuration;
 				if(Pad > 0)
 				{
 					oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + @"Jingle_End2IV.wav",tempFolderPath + @"\Vocals\temp\" + @"Jingle_End2Pad.mp3.wav",Pad,0);
@@ -1465,10 +1457,10 @@ namespace TaggOffline
 					objUtil.DownloadFileUsingFTP(downloadvoafilepath +"Jingle_End3.mp3" ,Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End3.mp3");
 				if(File.Exists(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End3.mp3"))
 				{
-					IntroPadDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End3.mp3");
+					clipDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End3.mp3");
 					oSox.ConvertToWav(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\Jingle_End3.mp3",tempFolderPath + @"\Vocals\temp\" + @"Jingle_End3.mp3.wav");
 					oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + @"Jingle_End3.mp3.wav",tempFolderPath + @"\Vocals\temp\" + @"Jingle_End3IV.wav");
-					OutoPadDuration=OutoPadDuration+IntroPadDuration;
+					OutoPadDuration=OutoPadDuration+clipDuration;
 					if(Pad > 0)
 					{
 						oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + @"Jingle_End3IV.wav",tempFolderPath + @"\Vocals\temp\" + @"Jingle_End3Pad.mp3.wav",Pad,0);
@@ -1500,10 +1492,10 @@ namespace TaggOffline
 				if(File.Exists(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\workout"+number+".mp3"))
 				{
 
-					IntroPadDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\workout"+number+".mp3");
+					clipDuration=objUtil.getDuration(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\workout"+number+".mp3");
 					oSox.ConvertToWav(Application.StartupPath + @"\Vocals\" + Program.UserLanguage.ToLower() + @"\workout"+number+".mp3",tempFolderPath + @"\Vocals\temp\" + @"workout"+number+".mp3.wav");
 					oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + @"workout"+number+".mp3.wav",tempFolderPath + @"\Vocals\temp\" + @"workout"+number+"IV.wav");
-					OutoPadDuration=OutoPadDuration+IntroPadDuration;
+					OutoPadDuration=OutoPadDuration+clipDuration;
 					if(Pad > 0)
 					{
 						oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + @"workout"+number+"IV.wav",tempFolderPath + @"\Vocals\temp\" + @"workout"+number+"_Pad.wav",Pad,0);
@@ -1531,10 +1523,10 @@ namespace TaggOffline
 				}
 				if(File.Exists(Application.StartupPath + "/Vocals/" + Program.UserLanguage.ToLower() + "/" + Program.nextWorkoutId + ".mp3"))
 				{
-					IntroPadDuration = objUtil.getDuration(Application.StartupPath + "/Vocals/" + Program.UserLanguage.ToLower() + "/" + Program.nextWorkoutId + ".mp3");
+					clipDuration = objUtil.getDuration(Application.StartupPath + "/Vocals/" + Program.UserLanguage.ToLower() + "/" + Program.nextWorkoutId + ".mp3");
 					oSox.ConvertToWav(Application.StartupPath + "/Vocals/" + Program.UserLanguage.ToLower() + "/" + Program.nextWorkoutId + ".mp3",tempFolderPath + @"\Vocals\temp\" + Program.nextWorkoutId + ".mp3.wav");
 					oSox.IncreaseVolume(tempFolderPath + @"\Vocals\temp\" + Program.nextWorkoutId + ".mp3.wav",tempFolderPath + @"\Vocals\temp\" + Program.nextWorkoutId + "IV.wav");
-					OutoPadDuration=OutoPadDuration+IntroPadDuration;
+					OutoPadDuration=OutoPadDuration+clipDuration;
 					if(Pad > 0)
 					{
 						oSox.PadSilence(tempFolderPath + @"\Vocals\temp\" + Program.nextWorkoutId + "IV.wav",tempFolderPath + @"\Vocals\temp\" + Program.nextWorkoutId +"_Pad.wav",Pad,0);
@@ -1615,7 +1607,7 @@ namespace TaggOffline
 				// the closing jingle. In other words, it is the part of the outro that plays after
 				// the workout time ends. GenerateOutroBg does not use this value; it always fills
 				// 60,000 ms.
-				OutroDuration=OutroDuration-((Convert.ToInt32(Program.workoutTime)*60*1000)-addtiitro);
+				OutroDuration=OutroDuration-((Convert.ToInt32(Program.workoutTime)*60*1000)-lastVocalStartPos);
 				try
 				{
 					Logger.Log("\nOutroDuration=" + OutroDuration + " \n");
@@ -1655,8 +1647,7 @@ namespace TaggOffline
 		///estimated duration, genre and the likes</param>
 		private void GenerateBgSongs(DataSet dsWorkout)
 		{
-			string msgProBg=GetValueFromResource("msgProcessingBg","Processing background music...");
-			Program.workoutStatus = msgProBg;
+			Program.workoutStatus = GetValueFromResource("msgProcessingBg","Processing background music...");
 
 			// The trim carry-over is cleared at the start of each background build, so no
 			// correction from a previous run is applied.
@@ -1777,8 +1768,7 @@ namespace TaggOffline
 					{
 						// This always returns false, so after downloading and offering the package
 						// file, the DB-based selection below still fills the element.
-						bool bOriginFore=GetBgSongsFromPackage(row["spfile"].ToString());
-						if(!bOriginFore)
+						if(!GetBgSongsFromPackage(row["spfile"].ToString()))
 						{
 							bpmMax = Convert.ToInt32(row["bpmMax"]);
 							bpmMin = Convert.ToInt32(row["bpmMin"]);
@@ -1877,7 +1867,7 @@ namespace TaggOffline
 			catch (Exception ex)
 			{
 			}
-			string Opt="";
+			string introBgFiles="";
 			while (introDur > 0)
 			{
 				try
@@ -1964,8 +1954,8 @@ namespace TaggOffline
 					// song is tried; once none is left the intro ends.
 					if(!File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgSR.wav"))
 					{
-						al.Remove(requiredFile);
-						if(al.Count < 1)
+						ambientFiles.Remove(requiredFile);
+						if(ambientFiles.Count < 1)
 							break;
 						continue;
 					}
@@ -1974,7 +1964,7 @@ namespace TaggOffline
 					/// </summary>
 					if(File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgSR.wav"))
 					{
-						Opt=Opt+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgSR.wav\"";				
+						introBgFiles=introBgFiles+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgSR.wav\"";				
 					}
 					/// <summary>
 					/// /decrease the introduction need to be filled
@@ -2050,7 +2040,7 @@ namespace TaggOffline
 						File.Delete(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgTrim.wav");
 					if(File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgSR.wav"))
 					{
-						Opt=Opt+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgSR.wav\" ";
+						introBgFiles=introBgFiles+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "introBgSR.wav\" ";
 					}
 					introDur = 0;
 					break;
@@ -2060,7 +2050,7 @@ namespace TaggOffline
 			}
 			// As with the vocals, the last quoted path in the list is the output of the
 			// concatenation.
-			Opt= Opt+ " \""+tempFolderPath + @"\BgSongs\temp\introBg.wav"" ";
+			introBgFiles= introBgFiles+ " \""+tempFolderPath + @"\BgSongs\temp\introBg.wav"" ";
 			try
 			{
 				Logger.Log("\n\n -----------------Songs used for intro bg--------------------\n");
@@ -2070,14 +2060,14 @@ namespace TaggOffline
 			catch (Exception ex)
 			{
 			}
-			oSox.Concatenate(Opt);
+			oSox.Concatenate(introBgFiles);
 			if(!File.Exists(tempFolderPath + @"\BgSongs\temp\introBg.wav"))
 			{
 				try
 				{
 					Logger.Log("\n\n ******************Error in intro bg concatenation*************\n");
 					Logger.Log("\n Error in concatenation of intro bg:\n");
-					Logger.Log("\n File Name:" + Opt);
+					Logger.Log("\n File Name:" + introBgFiles);
 					Logger.Log("\n ********************Error in intro bg concatenation************\n\n");
 				}
 				catch (Exception ex)
@@ -2101,7 +2091,7 @@ namespace TaggOffline
 				// The ambient file list is loaded once per Workout instance and reused by both the
 				// intro and the outro background. Files added to the folder later are not seen by
 				// this instance.
-				if(al.Count < 1)
+				if(ambientFiles.Count < 1)
 				{
 					Common.UtilityFunctions objUtil=new Common.UtilityFunctions();
 
@@ -2115,11 +2105,11 @@ namespace TaggOffline
 						dirElement =new DirectoryInfo(Application.StartupPath + folderName);
 						bgFiles=dirElement.GetFiles("*.mp3");
 						foreach (FileInfo f in bgFiles)
-							al.Add(f);
+							ambientFiles.Add(f);
 					}
 					// When the local folder has no mp3 files, the whole remote Ambiant list is
 					// downloaded first and the folder is scanned again.
-					if(al.Count < 1)
+					if(ambientFiles.Count < 1)
 					{
 						Directory.CreateDirectory(Application.StartupPath + folderName);
 						string[] AmbiantFiles=objUtil.GetFileList(downloadsongpath + @"\Ambiant\");
@@ -2130,14 +2120,14 @@ namespace TaggOffline
 						dirElement =new DirectoryInfo(Application.StartupPath + folderName);
 						bgFiles=dirElement.GetFiles("*.mp3");
 						foreach (FileInfo f in bgFiles)
-							al.Add(f);
+							ambientFiles.Add(f);
 					}
 				}
 				// A new Random is seeded from the clock on each call, so calls made within the
 				// same tick can return the same file.
 				Random rand = new Random();
-				int index=rand.Next(0,al.Count);
-				requiredFile=(FileInfo)al[index];
+				int index=rand.Next(0,ambientFiles.Count);
+				requiredFile=(FileInfo)ambientFiles[index];
 			}
 			catch (Exception ex)
 			{
@@ -2175,7 +2165,7 @@ namespace TaggOffline
 			catch (Exception ex)
 			{
 			}
-			string Opt="";
+			string outroBgFiles="";
 			// Each pass adds one random ambient song. The loop ends once 60 s are filled, and a
 			// song that fails conversion is retried with another random pick while any is left.
 			while (outroDur > 0)
@@ -2199,14 +2189,14 @@ namespace TaggOffline
 						// outroDur, so another random song is tried; once none is left the outro ends.
 						if(!File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav"))
 						{
-							al.Remove(requiredFile);
-							if(al.Count < 1)
+							ambientFiles.Remove(requiredFile);
+							if(ambientFiles.Count < 1)
 								break;
 							continue;
 						}
 						if(File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav"))
 						{
-							Opt=Opt+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav\"";
+							outroBgFiles=outroBgFiles+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav\"";
 							//get the orginal duration of the file and substract from outroDur
 							outroDur=outroDur-originalSongDur;
 						}
@@ -2234,7 +2224,7 @@ namespace TaggOffline
 						File.Delete(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgTrim.wav");
 					if(File.Exists(tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav"))
 					{
-						Opt=Opt+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav\" ";
+						outroBgFiles=outroBgFiles+" \""+tempFolderPath + @"\BgSongs\temp\" + requiredFile.Name + "outroBgSR.wav\" ";
 					}
 					// The trimmed song fills the rest, so the outro is complete.
 					outroDur = 0;
@@ -2244,7 +2234,7 @@ namespace TaggOffline
 				if (outroDur <= 0)                  
 					break;
 			}
-			Opt= Opt+ " \""+tempFolderPath + @"\BgSongs\temp\outroBg.wav"" ";
+			outroBgFiles= outroBgFiles+ " \""+tempFolderPath + @"\BgSongs\temp\outroBg.wav"" ";
 			try
 			{
 				Logger.Log("\n -----------------Songs used for outro bg--------------------\n");
@@ -2258,7 +2248,7 @@ namespace TaggOffline
 			{
 				// A failed outro concatenation is logged here, and the outro path is still
 				// returned for the final concatenation.
-				oSox.Concatenate(Opt);
+				oSox.Concatenate(outroBgFiles);
 			}
 			catch(Exception ex)
 			{
@@ -2281,16 +2271,15 @@ namespace TaggOffline
 				{
 					DataTable userLikes=dsWorkout.Tables["genres"];
 					DataRow[] userDL=userLikes.Select();
-					DataRow drUserLike=userDL[0];
-					string[] arLikes=drUserLike["genre"].ToString().Split(',');
+					string[] arLikes=userDL[0]["genre"].ToString().Split(',');
 					for(int cnt=0;cnt<arLikes.Length;cnt++)
 					{
-						if(arLikes[cnt].ToString()=="")
+						if(arLikes[cnt]=="")
 						{
 							likes=likes.Substring(0,likes.Length-1);
 							break;
 						}
-						likes=likes + "'" + arLikes[cnt].ToString() + "',";
+						likes=likes + "'" + arLikes[cnt] + "',";
 					}
 				}
 
@@ -2554,8 +2543,7 @@ namespace TaggOffline
 				// on. That call then adds nothing, so bgTotDuration stays positive.
 				if(rowsBg.Length < 1)
 				{
-					string msg="You dont have enough music files in your system to generate workout MP3.";
-					System.Windows.Forms.MessageBox.Show(msg,"Ellelia");
+					System.Windows.Forms.MessageBox.Show("You dont have enough music files in your system to generate workout MP3.","Ellelia");
 				}
 				// duration is reset before each batch. bgTotDuration carries the time still
 				// missing for this song element.
@@ -2601,7 +2589,7 @@ namespace TaggOffline
 				string downloadsongpath="";
 				if(ConfigurationManager.AppSettings["Download_SpecificSong_Path"] != null)
 					downloadsongpath=ConfigurationManager.AppSettings["Download_SpecificSong_Path"].ToString();
-				DirectoryInfo dirV=null;
+				DirectoryInfo specificSongDir=null;
 				// The bundled folder is chosen by BPM band: Ambiant for 40/40, Speed for 76–92,
 				// and Superspeed for anything else. Each folder is downloaded in full the first
 				// time it is missing.
@@ -2610,39 +2598,39 @@ namespace TaggOffline
 					if(!Directory.Exists(Application.StartupPath + @"\SpecificSongs\Ambiant\"))
 					{
 						Directory.CreateDirectory(Application.StartupPath + @"\SpecificSongs\Ambiant\");
-						string[] AmbiantFiles=objUtil.GetFileList(downloadsongpath + "Ambiant\\");
-						foreach(string AmbiantFile in AmbiantFiles)
+						string[] packFiles=objUtil.GetFileList(downloadsongpath + "Ambiant\\");
+						foreach(string packFile in packFiles)
 						{
-							objUtil.DownloadFileUsingFTP(downloadsongpath+"Ambiant\\" + AmbiantFile,Application.StartupPath + @"\SpecificSongs\Ambiant\" + Path.GetFileName(AmbiantFile));
+							objUtil.DownloadFileUsingFTP(downloadsongpath+"Ambiant\\" + packFile,Application.StartupPath + @"\SpecificSongs\Ambiant\" + Path.GetFileName(packFile));
 						}
 					}
-					dirV = new DirectoryInfo(Application.StartupPath + @"\SpecificSongs\Ambiant\");
+					specificSongDir = new DirectoryInfo(Application.StartupPath + @"\SpecificSongs\Ambiant\");
 				}
 				else if(bpmMin >=76 && bpmMax <=92)
 				{
 					if(!Directory.Exists(Application.StartupPath + @"\SpecificSongs\Speed\"))
 					{
 						Directory.CreateDirectory(Application.StartupPath + @"\SpecificSongs\Speed\");
-						string[] AmbiantFiles=objUtil.GetFileList(downloadsongpath + "Speed\\");
-						foreach(string AmbiantFile in AmbiantFiles)
+						string[] packFiles=objUtil.GetFileList(downloadsongpath + "Speed\\");
+						foreach(string packFile in packFiles)
 						{
-							objUtil.DownloadFileUsingFTP(downloadsongpath+"Speed\\" + AmbiantFile,Application.StartupPath + @"\SpecificSongs\Speed\" + Path.GetFileName(AmbiantFile));
+							objUtil.DownloadFileUsingFTP(downloadsongpath+"Speed\\" + packFile,Application.StartupPath + @"\SpecificSongs\Speed\" + Path.GetFileName(packFile));
 						}
 					}
-					dirV = new DirectoryInfo(Application.StartupPath + @"\SpecificSongs\Speed\");
+					specificSongDir = new DirectoryInfo(Application.StartupPath + @"\SpecificSongs\Speed\");
 				}
 				else
 				{
 					if(!Directory.Exists(Application.StartupPath + @"\SpecificSongs\Superspeed\"))
 					{
 						Directory.CreateDirectory(Application.StartupPath + @"\SpecificSongs\Superspeed\");
-						string[] AmbiantFiles=objUtil.GetFileList(downloadsongpath + "Superspeed\\");
-						foreach(string AmbiantFile in AmbiantFiles)
+						string[] packFiles=objUtil.GetFileList(downloadsongpath + "Superspeed\\");
+						foreach(string packFile in packFiles)
 						{
-							objUtil.DownloadFileUsingFTP(downloadsongpath+"Superspeed\\" + AmbiantFile,Application.StartupPath + @"\SpecificSongs\Superspeed\" + Path.GetFileName(AmbiantFile));
+							objUtil.DownloadFileUsingFTP(downloadsongpath+"Superspeed\\" + packFile,Application.StartupPath + @"\SpecificSongs\Superspeed\" + Path.GetFileName(packFile));
 						}
 					}
-					dirV = new DirectoryInfo(Application.StartupPath + @"\SpecificSongs\Superspeed\");
+					specificSongDir = new DirectoryInfo(Application.StartupPath + @"\SpecificSongs\Superspeed\");
 				}
 				try
 				{
@@ -2659,7 +2647,7 @@ namespace TaggOffline
 				// Bundled songs are filtered by path prefix and by an unused flag. Once every song
 				// in the set has been used, all Selected flags in the whole table are reset and
 				// the folder is offered again.
-				DataRow[] drParticularPath=Program.dsSpecificSongs.Tables[0].Select("Filepath like '" + dirV + "%' and Selected='false'");
+				DataRow[] drParticularPath=Program.dsSpecificSongs.Tables[0].Select("Filepath like '" + specificSongDir + "%' and Selected='false'");
 				if(drParticularPath.Length < 1)
 				{
 					drParticularPath=Program.dsSpecificSongs.Tables[0].Select();
@@ -2667,7 +2655,7 @@ namespace TaggOffline
 					{
 						drInfo["Selected"]=false;
 					}
-					drParticularPath=Program.dsSpecificSongs.Tables[0].Select("Filepath like '" + dirV + "%' and Selected='false'");
+					drParticularPath=Program.dsSpecificSongs.Tables[0].Select("Filepath like '" + specificSongDir + "%' and Selected='false'");
 				}
 				foreach (DataRow row in drParticularPath)
 				{
@@ -2894,8 +2882,7 @@ namespace TaggOffline
 					//need to update usage of selected songs
 					if (row["FilePath"].ToString().EndsWith(".m4a") || row["FilePath"].ToString().EndsWith(".mp4"))
 					{
-						double tempDuration=Convert.ToDouble(row["Duration"]);
-						duration=Convert.ToInt32(tempDuration);
+						duration=Convert.ToInt32(Convert.ToDouble(row["Duration"]));
 					}
 					else
 						duration = Convert.ToInt32(row["Duration"]);
