@@ -23,29 +23,29 @@ namespace TaggOffline
         [DllImport("BPMUtil.dll")]
         static extern private IntPtr GetBPMUtilError(IntPtr bpm);
 
-        private IntPtr bpm = IntPtr.Zero;
+        private IntPtr bpmUtil = IntPtr.Zero;
 
         public BPMUtilWraper()
         {
-            bpm = CreateBPMUtil();
+            bpmUtil = CreateBPMUtil();
         }
 
         ~BPMUtilWraper()
         {
-            DestroyBPMUtil(bpm);
+            DestroyBPMUtil(bpmUtil);
         }
 
         public void DestroyBPMUtil()
         {
-            DestroyBPMUtil(bpm);
-            bpm = IntPtr.Zero;
+            DestroyBPMUtil(bpmUtil);
+            bpmUtil = IntPtr.Zero;
             GC.SuppressFinalize(this);
         }
 
         public string GetBPMUtilError()
         {
             // The text stays owned by the library, so it is copied and not freed.
-            return Marshal.PtrToStringAnsi(GetBPMUtilError(bpm));
+            return Marshal.PtrToStringAnsi(GetBPMUtilError(bpmUtil));
         }
 
         public float GetBPMValue(string filename)
@@ -54,8 +54,7 @@ namespace TaggOffline
             // tempo look the same to callers.
             try
             {
-                float result = GetBPMValue(bpm, filename);
-                return result;
+                return GetBPMValue(bpmUtil, filename);
             }
             catch (Exception ex)
             {

@@ -83,8 +83,7 @@ namespace TaggOffline
 		public int GetFaadEntryInfo(string filename)
 		{
 
-			int retVal=GetFaadEntryInfo(faad, filename );
-			return retVal;
+			return GetFaadEntryInfo(faad, filename );
 		}
 
 		public int ConvertFAADToWave(string filename)

@@ -39,7 +39,7 @@ namespace TaggOffline.BPM
         /// Only .mp3 files get a TBPM frame written, and the tag is saved to the file. Other types
         /// are left unchanged.
         /// </summary>
-        public static void UpdateBPM(string type, ID3Info Filestream, float bpm)
+        public static void UpdateBPM(string type, ID3Info tagInfo, float bpm)
         {
                 try
                 {
@@ -53,9 +53,9 @@ namespace TaggOffline.BPM
                                     coding = TextEncodings.ISO88591;
                                 else
                                     coding = TextEncodings.Unicode;
-                                Filestream.ID3v2Info.TextFrames.Add(new TextFrame("TBPM", FrameFlags.None, bpm.ToString(), coding, 2));
-                    Filestream.ID3v2Info.HaveTag = true;
-                    Filestream.ID3v2Info.Save();
+                                tagInfo.ID3v2Info.TextFrames.Add(new TextFrame("TBPM", FrameFlags.None, bpm.ToString(), coding, 2));
+                    tagInfo.ID3v2Info.HaveTag = true;
+                    tagInfo.ID3v2Info.Save();
                     }
                     
                 }

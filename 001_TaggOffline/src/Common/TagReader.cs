@@ -24,7 +24,7 @@ namespace TaggOffline.Common
         /// Returns a one-table DataSet named "MetaTag" holding at most one row; type is compared
         /// exactly, so ".MP3" or "mp3" matches no branch.
         /// </summary>
-        public DataSet GetTagInfo(ID3.MP3ID3TAG.ID3Info fileStream, string type)
+        public DataSet GetTagInfo(ID3.MP3ID3TAG.ID3Info tagInfo, string type)
         {
             DataSet objetDataSet = null;
             try
@@ -38,8 +38,6 @@ namespace TaggOffline.Common
                 string TrackNo;
                 string Lyrics;
                 string BPM;
-                string FileName;
-                string FilePath;
                 // Artist is set before the branches because the filter below reads it even for M4A
                 // and WMA files, where it stays empty.
                 Artist = "";
@@ -61,30 +59,30 @@ namespace TaggOffline.Common
                 DataRow objetDataRow = null;
                 if (type == ".mp3")
                 {
-                    // A null fileStream leaves objetDataRow null; the Rows.Add below then throws
+                    // A null tagInfo leaves objetDataRow null; the Rows.Add below then throws
                     // and the outer catch returns the DataSet with an empty table.
-                    if (fileStream != null)
+                    if (tagInfo != null)
                     {
                         objetDataRow = _objetDataTable.NewRow();
                         // Each field prefers the ID3v2 frame and falls back to ID3v1 only when the
                         // frame comes back as an empty string.
-                        Title = fileStream.ID3v2Info.GetTextFrame("TIT2");
-                        if (Title == "") Title = fileStream.ID3v1Info.Title;
+                        Title = tagInfo.ID3v2Info.GetTextFrame("TIT2");
+                        if (Title == "") Title = tagInfo.ID3v1Info.Title;
                         objetDataRow["Title"] = Title;
-                        Artist = fileStream.ID3v2Info.GetTextFrame("TPE1");
-                        if (Artist == "") Artist = fileStream.ID3v1Info.Artist;
+                        Artist = tagInfo.ID3v2Info.GetTextFrame("TPE1");
+                        if (Artist == "") Artist = tagInfo.ID3v1Info.Artist;
                         objetDataRow["Artist"] = Artist;
-                        Album = fileStream.ID3v2Info.GetTextFrame("TALB");
-                        if (Album == "") Album = fileStream.ID3v1Info.Album;
+                        Album = tagInfo.ID3v2Info.GetTextFrame("TALB");
+                        if (Album == "") Album = tagInfo.ID3v1Info.Album;
                         objetDataRow["Album"] = Album;
-                        Year = fileStream.ID3v2Info.GetTextFrame("TYER");
-                        if (Year == "") Year = fileStream.ID3v1Info.Year;
+                        Year = tagInfo.ID3v2Info.GetTextFrame("TYER");
+                        if (Year == "") Year = tagInfo.ID3v1Info.Year;
                         objetDataRow["Year"] = Year;
-                        Composer = fileStream.ID3v2Info.GetTextFrame("TCOM");
+                        Composer = tagInfo.ID3v2Info.GetTextFrame("TCOM");
                         objetDataRow["Composer"] = Composer;
-                        Genre = fileStream.ID3v2Info.GetTextFrame("TCON");
+                        Genre = tagInfo.ID3v2Info.GetTextFrame("TCON");
                         // 255 marks an unset ID3v1 genre, so the lookup is skipped for it.
-                        if (Genre == "" && fileStream.ID3v1Info.Genre != 255) Genre = UtilityFunctions.GetGenre()[System.Convert.ToInt32(fileStream.ID3v1Info.Genre)];
+                        if (Genre == "" && tagInfo.ID3v1Info.Genre != 255) Genre = UtilityFunctions.GetGenre()[System.Convert.ToInt32(tagInfo.ID3v1Info.Genre)];
                         int position = 0;
                         UtilityFunctions f = new UtilityFunctions();
                         // A numeric TCON such as "17" maps through the genre list; any other text
@@ -99,44 +97,42 @@ namespace TaggOffline.Common
                         else if (Genre.Contains(")")) Genre = Genre.Substring(Genre.LastIndexOf(')') + 1);
 
                         objetDataRow["Genre"] = Genre;
-                        TrackNo = fileStream.ID3v2Info.GetTextFrame("TRCK");
+                        TrackNo = tagInfo.ID3v2Info.GetTextFrame("TRCK");
                         objetDataRow["TrackNo"] = TrackNo;
-                        Lyrics = fileStream.ID3v2Info.GetTextFrame("USLT");
+                        Lyrics = tagInfo.ID3v2Info.GetTextFrame("USLT");
                         objetDataRow["Lyrics"] = Lyrics;
                         string culture;
                         culture = System.Globalization.CultureInfo.CurrentCulture.Name;
                         // A missing tempo is stored as "0" so the column always holds a
                         // number-like string.
-                        if (fileStream.ID3v2Info.GetTextFrame("TBPM") == "") objetDataRow["BPM"] = "0";
+                        if (tagInfo.ID3v2Info.GetTextFrame("TBPM") == "") objetDataRow["BPM"] = "0";
                         else
                         {
                             // The decimal separator is swapped to match the current culture, so
                             // "120.5" becomes "120,5" under fr-FR and the reverse elsewhere.
-                            if (culture == "fr-FR") objetDataRow["BPM"] = fileStream.ID3v2Info.GetTextFrame("TBPM").Replace('.', ',');
-                            else objetDataRow["BPM"] = fileStream.ID3v2Info.GetTextFrame("TBPM").Replace(',', '.');
+                            if (culture == "fr-FR") objetDataRow["BPM"] = tagInfo.ID3v2Info.GetTextFrame("TBPM").Replace('.', ',');
+                            else objetDataRow["BPM"] = tagInfo.ID3v2Info.GetTextFrame("TBPM").Replace(',', '.');
                         }
                         
-                        FileName = fileStream.FileName;
-                        objetDataRow["FileName"] = FileName;
-                        FilePath = fileStream.FilePath;
-                        objetDataRow["FilePath"] = FilePath;
-                        objetDataRow["Duration"] = util.getDurationUsingFmod(fileStream.FilePath);
+                        objetDataRow["FileName"] = tagInfo.FileName;
+                        objetDataRow["FilePath"] = tagInfo.FilePath;
+                        objetDataRow["Duration"] = util.getDurationUsingFmod(tagInfo.FilePath);
                     }
                 }
                 if (type == ".m4a")
                 {
                     objetDataRow = _objetDataTable.NewRow();
-                    FaadWrapper ft1;
-                    ft1 = new FaadWrapper();
-                    int i;
+                    FaadWrapper faad;
+                    faad = new FaadWrapper();
+                    int tempo;
                     // This call reads the file once for the getters below; its return value is
                     // the tempo tag (0 when there is none), which fills the BPM column.
-                    i = ft1.GetFaadEntryInfo(fileStream.FilePath);
+                    tempo = faad.GetFaadEntryInfo(tagInfo.FilePath);
                     // Each M4A field is read in its own try so one failing getter leaves that
                     // column empty without losing the rest of the row.
                     try
                     {
-                        objetDataRow["Title"] = ft1.GetFaadTitle();
+                        objetDataRow["Title"] = faad.GetFaadTitle();
 
                     }
                     catch (Exception ex)
@@ -144,7 +140,7 @@ namespace TaggOffline.Common
                     }
                     try
                     {
-                        objetDataRow["Artist"] = ft1.GetFaadArtist();
+                        objetDataRow["Artist"] = faad.GetFaadArtist();
 
                     }
                     catch (Exception ex)
@@ -154,14 +150,14 @@ namespace TaggOffline.Common
                     objetDataRow["Year"] = "";
                     try
                     {
-                        objetDataRow["Genre"] = ft1.GetFaadGenre();
+                        objetDataRow["Genre"] = faad.GetFaadGenre();
                     }
                     catch (Exception ex)
                     {
                     }
                     try
                     {
-                        objetDataRow["TrackNo"] = ft1.GetFaadTrack();
+                        objetDataRow["TrackNo"] = faad.GetFaadTrack();
                     }
                     catch (Exception ex)
                     {
@@ -170,18 +166,16 @@ namespace TaggOffline.Common
                     {
                         // BPM is the tempo returned by the GetFaadEntryInfo call above, so the
                         // file is not parsed again.
-                        objetDataRow["BPM"] = i;
+                        objetDataRow["BPM"] = tempo;
                     }
                     catch (Exception ex)
                     {
                     }
-                    objetDataRow["FileName"] = fileStream.FileName;
-                    objetDataRow["FilePath"] = fileStream.FilePath;
-                    int intDuration;
+                    objetDataRow["FileName"] = tagInfo.FileName;
+                    objetDataRow["FilePath"] = tagInfo.FilePath;
                     // GetFaadDuration is scaled by 1000 and rounded, so 215.4 becomes 215400; MP3
                     // rows get their Duration from getDurationUsingFmod instead.
-                    intDuration = System.Convert.ToInt32(ft1.GetFaadDuration() * 1000);
-                    objetDataRow["Duration"] = intDuration;
+                    objetDataRow["Duration"] = System.Convert.ToInt32(faad.GetFaadDuration() * 1000);
 
                 }
                 if (type == ".wma")
@@ -218,17 +212,17 @@ namespace TaggOffline.Common
         /// </summary>
         public DataTable LoadDataset(FileSystemInfo[] arrMp3, FileSystemInfo[] arrFaad)
         {
-            DataTable DTTEST = new DataTable();
+            DataTable fileTable = new DataTable();
             DataRow dr = null;
             try
             {
 
-                DTTEST.Columns.Add("FileName");
-                DTTEST.Columns.Add("Artist");
-                DTTEST.Columns.Add("Album");
+                fileTable.Columns.Add("FileName");
+                fileTable.Columns.Add("Artist");
+                fileTable.Columns.Add("Album");
                 foreach (FileSystemInfo fInfo1 in arrMp3)
                 {
-                    ID3.MP3ID3TAG.ID3Info m_ID3TAG = null;
+                    ID3.MP3ID3TAG.ID3Info tagInfo = null;
 
                     // An MP3 whose tag cannot be read is skipped without a row, so the table can
                     // hold fewer rows than files.
@@ -237,17 +231,17 @@ namespace TaggOffline.Common
 
                         // Reuses a tag object cached in Program._Tags under the full path and
                         // parses the file only when none is cached.
-                        m_ID3TAG = (ID3.MP3ID3TAG.ID3Info)Program._Tags[fInfo1.FullName];
+                        tagInfo = (ID3.MP3ID3TAG.ID3Info)Program._Tags[fInfo1.FullName];
 
-                        if (m_ID3TAG == null)
-                            m_ID3TAG = new ID3.MP3ID3TAG.ID3Info(fInfo1.FullName, true);
+                        if (tagInfo == null)
+                            tagInfo = new ID3.MP3ID3TAG.ID3Info(fInfo1.FullName, true);
 
-                        dr = DTTEST.NewRow();
+                        dr = fileTable.NewRow();
                         dr["FileName"] = fInfo1.Name;
-                        dr["Artist"] = m_ID3TAG.ID3v2Info.GetTextFrame("TPE1");
-                        dr["Album"] = m_ID3TAG.ID3v2Info.GetTextFrame("TALB");
+                        dr["Artist"] = tagInfo.ID3v2Info.GetTextFrame("TPE1");
+                        dr["Album"] = tagInfo.ID3v2Info.GetTextFrame("TALB");
 
-                        DTTEST.Rows.Add(dr);
+                        fileTable.Rows.Add(dr);
 
                     }
                     catch (Exception ex)
@@ -256,7 +250,7 @@ namespace TaggOffline.Common
                     }
                     finally
                     {
-                        m_ID3TAG = null;
+                        tagInfo = null;
                     }
 
                 }
@@ -265,16 +259,16 @@ namespace TaggOffline.Common
                     foreach (FileSystemInfo fInfo in arrFaad)
                     {
 
-                        FaadWrapper fw1;
-                        fw1 = new FaadWrapper();
-                        double intDuration;
+                        FaadWrapper faad;
+                        faad = new FaadWrapper();
+                        double tempo;
                         // The value is unused; the call is made before GetFaadArtist is read.
-                        intDuration = fw1.GetFaadEntryInfo(fInfo.FullName);
-                        dr = DTTEST.NewRow();
+                        tempo = faad.GetFaadEntryInfo(fInfo.FullName);
+                        dr = fileTable.NewRow();
                         dr["FileName"] = fInfo.Name;
                         try
                         {
-                            dr["Artist"] = fw1.GetFaadArtist();
+                            dr["Artist"] = faad.GetFaadArtist();
                         }
                         catch (Exception ex)
                         {
@@ -282,7 +276,7 @@ namespace TaggOffline.Common
                         }
                         // Album is always left empty for M4A files.
                         dr["Album"] = "";
-                        DTTEST.Rows.Add(dr);
+                        fileTable.Rows.Add(dr);
                     }
                 }
 
@@ -290,7 +284,7 @@ namespace TaggOffline.Common
             catch (Exception e)
             {
             }
-            return DTTEST;
+            return fileTable;
 
         }
 
@@ -298,7 +292,7 @@ namespace TaggOffline.Common
         /// These Update methods act only on ".mp3"; ASCII text is written as Ascii, anything else
         /// as UTF-16, and the frame is added and the ID3v2 tag saved straight to the file.
         /// </summary>
-        public void UpdateGenre(string type, ID3.MP3ID3TAG.ID3Info Filestream, string Genre)
+        public void UpdateGenre(string type, ID3.MP3ID3TAG.ID3Info tagInfo, string Genre)
         {
             try
             {
@@ -308,12 +302,12 @@ namespace TaggOffline.Common
                     
                     enc = Program.IsAscii(Genre) ? ID3.MP3ID3TAG.TextEncodings.Ascii : ID3.MP3ID3TAG.TextEncodings.UTF_16;
                     TextFrame objetTextFrame1 = new TextFrame("TCON", ID3.MP3ID3TAG.FrameFlags.NA, Genre, enc, 2);
-                    Filestream.ID3v2Info.TextFrames.Add(objetTextFrame1);
-                    Filestream.ID3v2Info.Save();
+                    tagInfo.ID3v2Info.TextFrames.Add(objetTextFrame1);
+                    tagInfo.ID3v2Info.Save();
                 }
             }catch(Exception){throw;}
         }
-        public void UpdateArtist(string type, ID3.MP3ID3TAG.ID3Info Filestream, string Artist)
+        public void UpdateArtist(string type, ID3.MP3ID3TAG.ID3Info tagInfo, string Artist)
         {
             try
             {
@@ -323,16 +317,16 @@ namespace TaggOffline.Common
 
                     enc = Program.IsAscii(Artist) ? ID3.MP3ID3TAG.TextEncodings.Ascii : ID3.MP3ID3TAG.TextEncodings.UTF_16;
                     TextFrame objetTextFrame1 = new TextFrame("TPE1", ID3.MP3ID3TAG.FrameFlags.NA, Artist, enc, 2);
-                    Filestream.ID3v2Info.TextFrames.Add(objetTextFrame1);
-                    Filestream.ID3v2Info.Save();
+                    tagInfo.ID3v2Info.TextFrames.Add(objetTextFrame1);
+                    tagInfo.ID3v2Info.Save();
                     // GetTagInfo falls back to the ID3v1 artist when TPE1 is empty.
-                    Filestream.ID3v1Info.Artist = Artist;
-                    Filestream.ID3v1Info.Save();
+                    tagInfo.ID3v1Info.Artist = Artist;
+                    tagInfo.ID3v1Info.Save();
                 }
             }
             catch (Exception) { throw; }
         }
-        public void UpdateAlbum(string type, ID3.MP3ID3TAG.ID3Info Filestream, string Album)
+        public void UpdateAlbum(string type, ID3.MP3ID3TAG.ID3Info tagInfo, string Album)
         {
             try
             {
@@ -342,13 +336,13 @@ namespace TaggOffline.Common
 
                     enc = Program.IsAscii(Album) ? ID3.MP3ID3TAG.TextEncodings.Ascii : ID3.MP3ID3TAG.TextEncodings.UTF_16;
                     TextFrame objetTextFrame1 = new TextFrame("TALB", ID3.MP3ID3TAG.FrameFlags.NA, Album, enc, 2);
-                    Filestream.ID3v2Info.TextFrames.Add(objetTextFrame1);
-                    Filestream.ID3v2Info.Save();
+                    tagInfo.ID3v2Info.TextFrames.Add(objetTextFrame1);
+                    tagInfo.ID3v2Info.Save();
                 }
             }
             catch (Exception) { throw; }
         }
-        public void UpdateTitle(string type, ID3.MP3ID3TAG.ID3Info Filestream, string Title)
+        public void UpdateTitle(string type, ID3.MP3ID3TAG.ID3Info tagInfo, string Title)
         {
             try
             {
@@ -357,14 +351,14 @@ namespace TaggOffline.Common
                     ID3.MP3ID3TAG.TextEncodings enc = ID3.MP3ID3TAG.TextEncodings.Ascii;
                     enc = Program.IsAscii(Title) ? ID3.MP3ID3TAG.TextEncodings.Ascii : ID3.MP3ID3TAG.TextEncodings.UTF_16;
                     TextFrame objetTextFrame1 = new TextFrame("TIT2", ID3.MP3ID3TAG.FrameFlags.NA, Title, enc, 2);
-                    Filestream.ID3v2Info.TextFrames.Add(objetTextFrame1);
-                    Filestream.ID3v2Info.Save();
+                    tagInfo.ID3v2Info.TextFrames.Add(objetTextFrame1);
+                    tagInfo.ID3v2Info.Save();
                     // The ID3v1 title is updated only when the title is under 30 characters;
                     // longer titles leave the old ID3v1 title in place.
                     if (Title.Length < 30)
                     {
-                        Filestream.ID3v1Info.Title = Title;
-                        Filestream.ID3v1Info.Save();
+                        tagInfo.ID3v1Info.Title = Title;
+                        tagInfo.ID3v1Info.Save();
                     }
                 }
             }

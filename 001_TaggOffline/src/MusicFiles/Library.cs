@@ -49,14 +49,14 @@ namespace TaggOffline.MusicFiles
                 BPMUti = new BPMUtilWraper(); 
                 // The array holds one slot per path. A path with no entry in Program._Tags leaves
                 // a null slot, and the loop skips it while still advancing the progress step.
-                ID3Info[] TagsFilesPaths = GetFromPaths(fileArray);
+                ID3Info[] tagInfos = GetFromPaths(fileArray);
                 // The genre table is loaded once per scan so that checkInMusicalGenreTab does not
                 // query the database for every song.
                 dsMusicGenreTab = new DataSet();
                 dsMusicGenreTab = oMusic.GetMusicalGenreTab();
                 Logger.Log("*************************************************\n");
                 Logger.Log("Analyzing starts.....\n \n fileArray=" + fileArray.Length + "\n"); 
-                foreach (ID3Info oTagInfo in TagsFilesPaths)
+                foreach (ID3Info oTagInfo in tagInfos)
                 {
                     if (Program.stopAnalyzeFlag == false)
                     {
@@ -121,18 +121,18 @@ namespace TaggOffline.MusicFiles
         /// </summary>
         private ID3Info[] GetFromPaths(string[] Paths)
         {
-            ID3Info[] TagsFilesPaths = null;
+            ID3Info[] tagInfos = null;
             try
             {
-                TagsFilesPaths = new ID3Info[Paths.Length];
+                tagInfos = new ID3Info[Paths.Length];
                 for (int i = 0; i < Paths.Length; i++)
-                    TagsFilesPaths[i] = (ID3Info)Program._Tags[Paths[i]];
+                    tagInfos[i] = (ID3Info)Program._Tags[Paths[i]];
             }
             catch (System.Exception ex)
             {
                 Logger.Log("\n Error:" + ex.ToString());
             }
-            return TagsFilesPaths;
+            return tagInfos;
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace TaggOffline.MusicFiles
         /// it goes to the temporary library. The method returns null when the tag reader yields no
         /// rows or throws.
         /// </summary>
-        public DataRow ReadMetaTag(ID3Info fileStream, string Type)
+        public DataRow ReadMetaTag(ID3Info tagInfo, string Type)
         {
             try
             {
@@ -150,12 +150,12 @@ namespace TaggOffline.MusicFiles
                 bool FindInEllelia = false;
                 TagReader tagreader = new TagReader();
               
-                Logger.Log("...................." + fileStream.FilePath + ".........................\n");
+                Logger.Log("...................." + tagInfo.FilePath + ".........................\n");
                 //###### ReadID3TAGInfo ######//
                 Logger.Log("ReadID3TagInfo starts.....");
                 Logger.Log("starttime = " + DateTime.Now + " \n");
                 DateTime st = DateTime.Now;
-                DataRow[] rows = tagreader.GetTagInfo(fileStream, Type).Tables["metaTag"].Select();
+                DataRow[] rows = tagreader.GetTagInfo(tagInfo, Type).Tables["metaTag"].Select();
                 Logger.Log("endtime = " + DateTime.Now + " \n");
                 DateTime en = DateTime.Now;
                 Logger.Log("Time taken = " + (en - st) + " \n");
@@ -172,8 +172,7 @@ namespace TaggOffline.MusicFiles
                         // "Rock/Pop" is looked up as "Rock".
                         if ((genre.Contains("/") == true))
                         {
-                            string[] arrgenre = genre.Split('/');
-                            genre = arrgenre[0];
+                            genre = genre.Split('/')[0];
                         }
                         ellelia_genre = checkInMusicalGenreTab(genre);
                         // A genre that maps to "save no use" counts as unusable here. The
@@ -185,26 +184,26 @@ namespace TaggOffline.MusicFiles
                             {
                                 Logger.Log("GetBPMValue if bpm not avialble in id3tag...");
                                 Logger.Log("starttime = " + DateTime.Now + " \n");
-                                Logger.Log("FileName = " + fileStream.FilePath + " \n");
+                                Logger.Log("FileName = " + tagInfo.FilePath + " \n");
                                 st = DateTime.Now;
                                 float bpm = 0;
                                 if (BPMUti == null){BPMUti = new BPMUtilWraper();}
                                 // The .m4a files are decoded to a .wav file beside the source,
                                 // which is analysed and then deleted. If decoding fails, bpm stays
                                 // 0.
-                                if (fileStream.FileName.EndsWith(".m4a"))
+                                if (tagInfo.FileName.EndsWith(".m4a"))
                                 { 
                                     try
                                     {
                                         FaadWrapper decoder = new FaadWrapper();
-                                        if (File.Exists(fileStream.FilePath) == true)
+                                        if (File.Exists(tagInfo.FilePath) == true)
                                         {
-                                            decoder.ConvertFAADToWave(fileStream.FilePath); 
-                                            if (File.Exists(fileStream.FilePath.Substring(0, fileStream.FilePath.LastIndexOf('.')) + ".wav") == true)
-                                                bpm = BPMUti.GetBPMValue(fileStream.FilePath.Substring(0, fileStream.FilePath.LastIndexOf('.')) + ".wav");
+                                            decoder.ConvertFAADToWave(tagInfo.FilePath); 
+                                            if (File.Exists(tagInfo.FilePath.Substring(0, tagInfo.FilePath.LastIndexOf('.')) + ".wav") == true)
+                                                bpm = BPMUti.GetBPMValue(tagInfo.FilePath.Substring(0, tagInfo.FilePath.LastIndexOf('.')) + ".wav");
                                             Logger.Log("\nbpm=" + bpm + " \n");
-                                            if (File.Exists(fileStream.FilePath.Substring(0, fileStream.FilePath.LastIndexOf('.')) + ".wav") == true)
-                                                File.Delete(fileStream.FilePath.Substring(0, fileStream.FilePath.LastIndexOf('.')) + ".wav"); 
+                                            if (File.Exists(tagInfo.FilePath.Substring(0, tagInfo.FilePath.LastIndexOf('.')) + ".wav") == true)
+                                                File.Delete(tagInfo.FilePath.Substring(0, tagInfo.FilePath.LastIndexOf('.')) + ".wav"); 
                                         }
                                     }
                                     catch (Exception ex)
@@ -213,7 +212,7 @@ namespace TaggOffline.MusicFiles
                                     }
  
                                 }
-                                else bpm = BPMUti.GetBPMValue(fileStream.FilePath);
+                                else bpm = BPMUti.GetBPMValue(tagInfo.FilePath);
                                 Logger.Log("endtime = " + DateTime.Now + " \n");
                                 en = DateTime.Now;
                                 Logger.Log("Time taken = " + (en - st) + " \n");
@@ -401,8 +400,7 @@ namespace TaggOffline.MusicFiles
                     dr["Title"] = drMusicWithGenre["Title"].ToString();
                     dr["Genre"] = drMusicWithGenre["Genre"].ToString();
 
-                    string LC = CultureInfo.CurrentCulture.Name;
-                    if (LC == "fr-FR")
+                    if (CultureInfo.CurrentCulture.Name == "fr-FR")
                         dr["BPM"] = Convert.ToDouble(BPM.Replace('.', ','));
                     else
                         dr["BPM"] = Convert.ToDouble(BPM);
@@ -513,7 +511,7 @@ namespace TaggOffline.MusicFiles
                             if (Program.IsLogged == false) { return false; }
                             try
                             {
-                                ID3Info ColumnWriter = (ID3Info)Program._Tags[(currdr["FilePath"].ToString())];  //get tag details from hashtable
+                                ID3Info tagInfo = (ID3Info)Program._Tags[(currdr["FilePath"].ToString())];  //get tag details from hashtable
                                 float bpm = 0;
                                 Logger.Log("......................" + currdr["FilePath"].ToString() + ".......................\n");
                                 //###### GetBPM ######//
@@ -528,7 +526,7 @@ namespace TaggOffline.MusicFiles
                                     if (currdr["FilePath"].ToString().EndsWith(".m4a"))
                                     {
                                         FaadWrapper decoder = new FaadWrapper();  
-                                        decoder.ConvertFAADToWave(ColumnWriter.FilePath);
+                                        decoder.ConvertFAADToWave(tagInfo.FilePath);
                                         bpm = BPMUti.GetBPMValue(currdr["FilePath"].ToString().Substring(0, currdr["FilePath"].ToString().LastIndexOf('.')) + ".wav");
                                         
                                     }
@@ -573,8 +571,8 @@ namespace TaggOffline.MusicFiles
                                                 {
                                                     if (!System.IO.Directory.Exists(webDIr))
                                                         System.IO.Directory.CreateDirectory(webDIr);
-                                                    SoxFunctions objclass = new SoxFunctions();
-                                                    objclass.ConvertToMp3(currdr["FilePath"].ToString().Substring(0, currdr["FilePath"].ToString().LastIndexOf('.')) + ".wav", webDIr + currdr["FileName"] + ".mp3");
+                                                    SoxFunctions sox = new SoxFunctions();
+                                                    sox.ConvertToMp3(currdr["FilePath"].ToString().Substring(0, currdr["FilePath"].ToString().LastIndexOf('.')) + ".wav", webDIr + currdr["FileName"] + ".mp3");
                                                    
                                                     artist = util.GetArtitst(webDIr + currdr["FileName"] + ".mp3");
 
@@ -711,7 +709,7 @@ namespace TaggOffline.MusicFiles
                                 // dataset, including their Selected = true flag.
                                 if (currdr.RowState != DataRowState.Deleted)
                                     UpdateTempMusicLibrary(currdr);
-                                ColumnWriter = null;
+                                tagInfo = null;
                                 ellelia_genre = "";
                                 found = false;
                                 Program.IsIncr = true;

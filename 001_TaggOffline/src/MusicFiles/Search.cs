@@ -169,8 +169,8 @@ namespace TaggOffline.MusicFiles
                 // The iTunes window is minimized because creating the COM application object can
                 // bring it up during the scan.
                 _iTunes.BrowserWindow.Minimized = true; 
-                Logger.Log("Itunes version:" + ((IiTunes)_iTunes).Version);
-                Logger.Log(((IiTunes)_iTunes).LibraryPlaylist.Source.Name);
+                Logger.Log("Itunes version:" + _iTunes.Version);
+                Logger.Log(_iTunes.LibraryPlaylist.Source.Name);
                
                 SelectedFolders obj = new SelectedFolders();
                 // The iTunes marker is also written as a UserSelectedFolders entry with offset
@@ -180,7 +180,7 @@ namespace TaggOffline.MusicFiles
                 obj.Offset = "-22";
                 obj.InsertData("itunesLibrary", "itunesLibrary");
 
-                IITLibraryPlaylist iTunesPlaylist = ((IiTunes)_iTunes).LibraryPlaylist;
+                IITLibraryPlaylist iTunesPlaylist = _iTunes.LibraryPlaylist;
                 GetTracks(iTunesPlaylist);
             }
             catch (Exception serr)
@@ -336,8 +336,7 @@ namespace TaggOffline.MusicFiles
                     // in the DataSet, and DeleteMusicFiles removes the stored entry.
                     DataRow[] dr = Program.dsMusicLibrary.Tables[0].Select("FilePath='" + specialFileName.Replace("\\\\", "\\") + "'");
                     if (dr.Length < 1) return;
-                    DataRow row = dr[0];
-                    row.Delete();
+                    dr[0].Delete();
                     oMusic.DeleteMusicFiles(specialFileName.Replace("\\\\", "\\"));
                 }
             }
@@ -395,8 +394,7 @@ namespace TaggOffline.MusicFiles
                     if (dr.Length > 0)
                     {
                         //update
-                        DataRow row = dr[0];
-                        oMusic.UpdateMusicData(row);
+                        oMusic.UpdateMusicData(dr[0]);
                     }
                     else //may be see in temp music table
                     {
@@ -404,8 +402,7 @@ namespace TaggOffline.MusicFiles
                         if (dr.Length > 0)
                         {
                             //update
-                            DataRow row = dr[0];
-                            oMusic.UpdateTempMusicData(row);
+                            oMusic.UpdateTempMusicData(dr[0]);
                         }
                     }
                 }
@@ -482,10 +479,10 @@ namespace TaggOffline.MusicFiles
                 // ScanSelectedFolders later reads these rows but does not watch this folder.
                 obj.InsertData("BgSongs", ePath);
             }
-            catch (Exception uL)
+            catch (Exception ex)
             {
                 Logger.Log("\n ***************************************** Error in InMusicPack **************************\n");
-                Logger.Log("\n" + uL.ToString() + "\n");
+                Logger.Log("\n" + ex.ToString() + "\n");
                 Logger.Log("\n ***************************************** Error in InMusicPack **************************\n");
             }
         }
@@ -625,21 +622,21 @@ namespace TaggOffline.MusicFiles
             {
                 foreach (TreeNode childNode in nodeCol) // Iterating each node in the treeview object
                 {
-                    bool CheckBingo = false;
-                    bool bingo = false;
+                    bool isPlaceholder = false;
+                    bool folderChecked = false;
                     TreeNode par = childNode;
                     // A node tagged "~" stands in for its parent. The parent is evaluated instead,
                     // and the recursion does not descend below it.
                     if (Convert.ToString(par.Tag) == "~")
                     {
-                        CheckBingo = true;
+                        isPlaceholder = true;
                         par = par.Parent;
                     }
 
                     // When the parent is checked, the parent folder is registered as a whole.
                     // parentFlag then stops the scan of the remaining siblings and subfolders,
                     // because the parent already covers them.
-                    if (CheckBingo == false && (par.Parent.Checked == true))
+                    if (isPlaceholder == false && (par.Parent.Checked == true))
                     {
                         par = par.Parent; //if checked
                         parentFlag = true;
@@ -647,7 +644,7 @@ namespace TaggOffline.MusicFiles
 
                     if (par.Checked == true) //if node is selected
                     {
-                        bingo = true;
+                        folderChecked = true;
                         char[] splitChar = { '\\' };
                         string fullpath = "";
                         string[] dirSplit = par.FullPath.ToString().Split(splitChar);
@@ -681,7 +678,7 @@ namespace TaggOffline.MusicFiles
 
                     }
 
-                    if (CheckBingo == true) continue; // if node is a placeholder then loop continues to next node
+                    if (isPlaceholder == true) continue; // if node is a placeholder then loop continues to next node
 
                     if (parentFlag) break; // checked node is selected folders.No scanning of files further can be done other than these folders
                     FindInTreeView(par.Nodes, parentFlag);
@@ -714,7 +711,7 @@ namespace TaggOffline.MusicFiles
 
                 if (dir.Name != "Program Files" && dir.Name != "WINDOWS" && dir.Name != "$Recycle.Bin" && dir.Name != "TEMP" && dir.Name != "RECYCLER" && dir.Name != "System Volume Information" && dir.Name != "FOUND.001" && dir.Name != "FOUND.000" && dir.Name != "Recycled")
                 {
-                    bool bingo = false;
+                    bool fileAdded = false;
                     // Reparse points such as junctions and symbolic links are skipped, so the
                     // recursion does not follow links into other trees or into cycles. The
                     // attribute set is tested as text, so a match on the flag name anywhere in the
@@ -791,7 +788,7 @@ namespace TaggOffline.MusicFiles
                                     {
                                         try
                                         {
-                                            bingo = true;
+                                            fileAdded = true;
                                             Program._files.Add(browseSelectedFile.FullName); // file path added to program.cs object
                                             
                                             //Recording files added from browse folder

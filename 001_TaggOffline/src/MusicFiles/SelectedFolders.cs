@@ -22,8 +22,8 @@ namespace TaggOffline.MusicFiles
             {                
                 DataSet ds = null;
                 DataRow[] row = null;
-                UtilityFunctions o1 = new UtilityFunctions();
-                string temp = "";
+                UtilityFunctions utilFunctions = new UtilityFunctions();
+                string escapedPath = "";
                 // Only the exact value "SearchSelectedFolders" uses the search store; any other
                 // DocType, including the empty default, goes to the user store.
                 if (DocType == "SearchSelectedFolders")
@@ -37,8 +37,8 @@ namespace TaggOffline.MusicFiles
                         {
                             if (Directory.Contains("'"))
                             {
-                                temp = o1.SpecialCharChk(Directory);
-                                row = ds.Tables[0].Select("Path='" + temp + "'");
+                                escapedPath = utilFunctions.SpecialCharChk(Directory);
+                                row = ds.Tables[0].Select("Path='" + escapedPath + "'");
                             }
                             else
                                 row = ds.Tables[0].Select("Path='" + Directory + "'");
@@ -57,7 +57,7 @@ namespace TaggOffline.MusicFiles
                 else
                 {
                     ds = oMusic.GetUserSelectedFolders();
-                    string OtherDirectoryName= "";   
+                    string escapedUserPath= "";   
                     if (ds != null)
                     {
                         if (ds.Tables[0].Rows.Count > 0)
@@ -66,9 +66,9 @@ namespace TaggOffline.MusicFiles
                             // still parses.
                             if (Directory.Contains("'"))
                             {
-                                o1 = new UtilityFunctions();
-                                OtherDirectoryName = o1.SpecialCharChk(Directory);
-                                row = ds.Tables[0].Select("Path='" + OtherDirectoryName + "'");
+                                utilFunctions = new UtilityFunctions();
+                                escapedUserPath = utilFunctions.SpecialCharChk(Directory);
+                                row = ds.Tables[0].Select("Path='" + escapedUserPath + "'");
                             }
                             else
                                 row = ds.Tables[0].Select("Path='" + Directory + "'");
