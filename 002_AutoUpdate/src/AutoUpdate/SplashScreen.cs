@@ -166,7 +166,7 @@ namespace AutoUpdate
             ProgressBarMaxValue = pbDownLoad.Maximum;
             Del_AutoUpdate = new DelAutoUpdate(CheckAndDownLoadLatestVersion);
             int IsExec = 0;
-            cbs = new AsyncCallback(SearchAsyncCallback);
+            cbs = new AsyncCallback(AutoUpdateCompletedCallback);
             arResult = Del_AutoUpdate.BeginInvoke(100, out IsExec, cbs, Del_AutoUpdate);
         }
 
@@ -179,7 +179,7 @@ namespace AutoUpdate
         private IAsyncResult arResult;
         private DelAutoUpdate Del_AutoUpdate;
         private AsyncCallback cbs;
-        private void SearchAsyncCallback(IAsyncResult ar)
+        private void AutoUpdateCompletedCallback(IAsyncResult ar)
         {
             DelAutoUpdate del_s = (DelAutoUpdate)ar.AsyncState;
 
@@ -507,11 +507,11 @@ namespace AutoUpdate
         private void DeleteAllFilesInDirectory(string path)
         {
             DirectoryInfo dir = new DirectoryInfo(path);
-            FileInfo[] dirs = dir.GetFiles();
+            FileInfo[] files = dir.GetFiles();
 
-            for (int i = 0; i < dirs.Length; i++)
+            for (int i = 0; i < files.Length; i++)
             {
-                FileInfo info = dirs[i];
+                FileInfo info = files[i];
                 try { info.Delete(); }
                 catch { }
             }
@@ -527,8 +527,7 @@ namespace AutoUpdate
                 string sourceFile = sourceDir + "/" + fileName;
                 string destinationFile = DestDir + "\\" + fileName;
 
-                string ds = GetValueFromResource("msgDownLoading", "Downloading : ");
-                string msg = ds + str;
+                string msg = GetValueFromResource("msgDownLoading", "Downloading : ") + str;
                 SetControlPropertyValue(lblStatus, "Text", msg);
 
                 if (!util.DownloadFileUsingFTP(sourceFile, destinationFile))
@@ -572,11 +571,11 @@ namespace AutoUpdate
                         if (arraySourceDir[i].Name != SkipForlder)
                         {
                             string destinationDir = destination + "\\" + arraySourceDir[i].Name;
-                            string sourceDir1 = arraySourceDir[i].FullName;
+                            string sourceSubdir = arraySourceDir[i].FullName;
 
                             Directory.CreateDirectory(destinationDir);
-                            bool Exec1 = TransferFile(sourceDir1, destinationDir, "");
-                            if (!Exec1) return Exec1;
+                            bool copied = TransferFile(sourceSubdir, destinationDir, "");
+                            if (!copied) return copied;
                         }
                     }
                 }
@@ -617,10 +616,7 @@ namespace AutoUpdate
 
                     Program.IsLogged = IsLog;
 
-                    string Tempfolder = folderName;
-                    string Ftpfolder1 = Ftpfolder;
-
-                    DownloadFilesFromDir(strFolderName, Tempfolder, Ftpfolder1);
+                    DownloadFilesFromDir(strFolderName, folderName, Ftpfolder);
 
                 }
             }

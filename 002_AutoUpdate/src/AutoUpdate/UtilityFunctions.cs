@@ -20,7 +20,7 @@ namespace AutoUpdate
             {
                 bool flag = false;
                 ConnectionState lpdwFlags = 0;
-                string str = InternetGetConnectedState(ref lpdwFlags, 0).ToString();
+                InternetGetConnectedState(ref lpdwFlags, 0);
                 if ((lpdwFlags & ConnectionState.INTERNET_CONNECTION_PROXY) == ConnectionState.INTERNET_CONNECTION_PROXY)
                 {
                     return true;
@@ -40,8 +40,7 @@ namespace AutoUpdate
             {
                 bool check = false;
                 ConnectionState lpdwFlags = 0;
-                string str = InternetGetConnectedState(ref lpdwFlags, 0).ToString();
-                if (str == "True")
+                if (InternetGetConnectedState(ref lpdwFlags, 0))
                     check = isConnectionAvailable();
 
                 if (!check)
@@ -131,7 +130,6 @@ namespace AutoUpdate
 
         public string[] GetFileList(string url)
         {
-            string[] Files;
             StringBuilder result = new StringBuilder();
 
             FtpWebRequest ftp = null;
@@ -178,8 +176,7 @@ namespace AutoUpdate
                 }
                 catch (Exception)
                 {
-                    Files = null;
-                    return Files;
+                    return null;
 
                 }
                 finally
@@ -210,10 +207,10 @@ namespace AutoUpdate
                 response = (FtpWebResponse)reqFTP.GetResponse();
 
                 reader = response.GetResponseStream();
-                long cl = response.ContentLength;
+                long totalLength = response.ContentLength;
                 int bufferSize = 2048;
                 int readCount;
-                byte[] buffer = new byte[2048];
+                byte[] buffer = new byte[bufferSize];
                 readCount = reader.Read(buffer, 0, bufferSize);
                 long totalbytes = readCount;
                 Program.frm.AddProgress(2);
@@ -223,11 +220,9 @@ namespace AutoUpdate
                     readCount = reader.Read(buffer, 0, bufferSize);
                     totalbytes += readCount;
                     double progress = totalbytes;
-                    double max = cl;
+                    double max = totalLength;
                     double percentage = (progress / max);
-                    int val = (int)(percentage * 100);
-
-                    Program.iProgressPercentage = val;
+                    Program.iProgressPercentage = (int)(percentage * 100);
                   
 
                 }
@@ -267,33 +262,33 @@ namespace AutoUpdate
        
         public string SpecialCharRep(string strToChk)
         {
-            int markPos = 0, NextPos = 0;
-            bool Jf1 = false;
-            string Sotr = strToChk;
-            string Spfn = "";
+            int markPos = 0, strLength = 0;
+            bool found = false;
+            string remaining = strToChk;
+            string escaped = "";
             if (!string.IsNullOrEmpty(strToChk))
             {
-                markPos = Sotr.IndexOf("\\");
-                NextPos = Sotr.Length;
+                markPos = remaining.IndexOf("\\");
+                strLength = remaining.Length;
                 if (markPos > -1)
                 {
-                    Jf1 = true;
-                    Spfn += Sotr.Substring(0, markPos);
-                    if (NextPos != markPos)
+                    found = true;
+                    escaped += remaining.Substring(0, markPos);
+                    if (strLength != markPos)
                     {
-                        Sotr = Sotr.Substring(markPos, NextPos - markPos);
+                        remaining = remaining.Substring(markPos, strLength - markPos);
                     }
                     else
                     {
-                        Sotr = "";
+                        remaining = "";
                     }
                 }
             }
-            if (Jf1)
+            if (found)
             {
-                if (Sotr.Length > 0)
+                if (remaining.Length > 0)
                 {
-                    return Spfn = Spfn + "\\\\" + SpecialCharRep(Sotr.Substring(1));
+                    return escaped = escaped + "\\\\" + SpecialCharRep(remaining.Substring(1));
                 }
             }
             return strToChk;
@@ -302,45 +297,45 @@ namespace AutoUpdate
         {
             try
             {
-                string Spfn = null;
-                string Sotr = null;
-                int markPos = 0, NextPos = 0;
-                bool JumF = false;
-                bool Jf1 = false;
+                string escaped = null;
+                string remaining = null;
+                int markPos = 0, strLength = 0;
+                bool done = false;
+                bool found = false;
                 if (strToChk != "")
                 {
-                    Sotr = strToChk;
-                    NextPos = strToChk.Length;
+                    remaining = strToChk;
+                    strLength = strToChk.Length;
 
-                    while (JumF == false)
+                    while (done == false)
                     {
-                        markPos = Sotr.IndexOf("'");
-                        NextPos = Sotr.Length;
+                        markPos = remaining.IndexOf("'");
+                        strLength = remaining.Length;
 
                         if (markPos > -1)
                         {
-                            Jf1 = true;
-                            Spfn += Sotr.Substring(0, markPos + 1) + "'";
-                            if (NextPos != markPos + 1)
+                            found = true;
+                            escaped += remaining.Substring(0, markPos + 1) + "'";
+                            if (strLength != markPos + 1)
                             {
 
-                                Sotr = Sotr.Substring(markPos + 1, NextPos - markPos - 1);
+                                remaining = remaining.Substring(markPos + 1, strLength - markPos - 1);
                             }
                             else
                             {
-                                Sotr = "";
+                                remaining = "";
 
                             }
                         }
                         else
                         {
-                            JumF = true;
+                            done = true;
                         }
                     }
 
-                    if (Jf1)
+                    if (found)
                     {
-                        return Spfn = Spfn + Sotr;
+                        return escaped = escaped + remaining;
                     }
 
                 }
@@ -353,7 +348,7 @@ namespace AutoUpdate
             return strToChk;
         }
 
-        public int isNumeric(string input)
+        public int DigitsToNumber(string input)
         {
             string myresult = "";
 

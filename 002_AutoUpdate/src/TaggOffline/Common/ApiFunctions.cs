@@ -17,7 +17,7 @@ namespace TaggOffline.Common
 
             try
             {
-                HttpWebRequest request = WebRequest.Create(@endPoint) as HttpWebRequest;
+                HttpWebRequest request = WebRequest.Create(endPoint) as HttpWebRequest;
                 
                 request.Proxy = GlobalProxySelection.GetEmptyWebProxy();
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
@@ -51,7 +51,7 @@ namespace TaggOffline.Common
 
             try
             {
-                result = WebRequest.Create(@endPoint) as HttpWebRequest;
+                result = WebRequest.Create(endPoint) as HttpWebRequest;
                 result.Method = "GET";
                 result.KeepAlive = false;
                 result.ContentType = "application/text/xml";

@@ -46,9 +46,9 @@ namespace TaggOffline.Common
             try
             {
                 P = new Process();
-                string StaticArg = "-v 0 -y -i";
+                string FilterArgument = "-v 0 -y -i";
                 P.StartInfo.FileName = "ffmpeg.exe";
-                P.StartInfo.Arguments = StaticArg + " \"" + InputFile + "\" \"" + OutputFile + "\"";
+                P.StartInfo.Arguments = FilterArgument + " \"" + InputFile + "\" \"" + OutputFile + "\"";
                 P.StartInfo.UseShellExecute = false;
                 P.EnableRaisingEvents = false;
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -88,9 +88,9 @@ namespace TaggOffline.Common
             try
             {
                 P = new Process();
-                string StaticArg = "-v 0 -y -i";
+                string FilterArgument = "-v 0 -y -i";
                 P.StartInfo.FileName = "ffmpeg.exe";
-                P.StartInfo.Arguments = StaticArg + " \"" + InputFile + "\" \"" + OutputFile + "\"";
+                P.StartInfo.Arguments = FilterArgument + " \"" + InputFile + "\" \"" + OutputFile + "\"";
                 P.StartInfo.UseShellExecute = false;
                 P.EnableRaisingEvents = false;
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -130,9 +130,9 @@ namespace TaggOffline.Common
             try
             {
                 P = new Process();
-                string StaticArg = "-V";
+                string FilterArgument = "-V";
                 P.StartInfo.FileName = "sox.exe";
-                P.StartInfo.Arguments = StaticArg + " \"" + InputFile + "\" -c 2  \"" + OutputFile + "\"";
+                P.StartInfo.Arguments = FilterArgument + " \"" + InputFile + "\" -c 2  \"" + OutputFile + "\"";
                 P.StartInfo.UseShellExecute = false;
                 P.EnableRaisingEvents = false;
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -167,10 +167,10 @@ namespace TaggOffline.Common
             try
             {
                 P = new Process();
-                string StaticArg = "-m";
+                string FilterArgument = "-m";
 
                 P.StartInfo.FileName = "sox.exe";
-                P.StartInfo.Arguments = StaticArg + " \"" + InputFile1 + "\" \"" + InputFile2 + "\"  \"" + OutputFile + "\" ";
+                P.StartInfo.Arguments = FilterArgument + " \"" + InputFile1 + "\" \"" + InputFile2 + "\"  \"" + OutputFile + "\" ";
                 P.StartInfo.UseShellExecute = false;
                 P.EnableRaisingEvents = false;
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -201,10 +201,10 @@ namespace TaggOffline.Common
             try
             {
                 P = new Process();
-                string StaticArg = "pad " + Length + " " + Position;
+                string FilterArgument = "pad " + Length + " " + Position;
 
                 P.StartInfo.FileName = "sox.exe";
-                P.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + StaticArg;
+                P.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + FilterArgument;
                 P.StartInfo.UseShellExecute = false;
                 P.EnableRaisingEvents = false;
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -235,9 +235,9 @@ namespace TaggOffline.Common
             {
 
                 P = new Process();
-                string StaticArg = "trim " + Start + " " + (Length * 0.001).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                string FilterArgument = "trim " + Start + " " + (Length * 0.001).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 P.StartInfo.FileName = "sox.exe";
-                P.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + StaticArg;
+                P.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + FilterArgument;
                 P.StartInfo.UseShellExecute = false;
                 P.EnableRaisingEvents = false;
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -266,9 +266,9 @@ namespace TaggOffline.Common
             try
             {
                 P = new Process();
-                string StaticArg = "trim " + Start + " " + (Length * 60);
+                string FilterArgument = "trim " + Start + " " + (Length * 60);
                 P.StartInfo.FileName = "sox.exe";
-                P.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + StaticArg;
+                P.StartInfo.Arguments = " \"" + InputFile + "\" \"" + OutputFile + "\" " + FilterArgument;
                 P.StartInfo.UseShellExecute = false;
                 P.EnableRaisingEvents = false;
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
