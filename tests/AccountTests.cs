@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 3 and 10: Login against the web service stand-in (users in stubs/servers/data/users.csv, login
+    /// Login against the web service stand-in (users in stubs/servers/data/users.csv, login
     /// status recorded in stubs/run/recorded), log out from the main window, and the support message through
     /// the mail stand-in (messages saved in stubs/run/mail).
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 4-7: a folder chosen in MusicalSearch's tree is registered (Search.InOtherFolders), scanned
+    /// A folder chosen in MusicalSearch's tree is registered (Search.InOtherFolders), scanned
     /// (Search.ScanSelectedFolders) and analysed (Library.Create, then ProcessTemporaryMusicDatabase), as
     /// MusicDetails.Analyze joins them. Songs are made with sox and tagged through the ID3 stand-in; the
     /// Last.fm and fingerprint answers come from stubs/data (LASTFM_TAGS, LASTFMFP_DATA, set by run.sh).

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Job 12: ShortcutsInstaller called as a setup calls it (a Context with the setup's parameters,
+    /// ShortcutsInstaller called as a setup calls it (a Context with the setup's parameters,
     /// Install then Commit, Uninstall, Rollback) on a throw-away install folder holding a copy of
     /// the programs. The registry keys it touches are put back afterwards.
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 1 and 2: the first start's DownloadScreen against the FTP stand-in (stubs/run/ftp), and the
+    /// The first start's DownloadScreen against the FTP stand-in (stubs/run/ftp), and the
     /// start-up steps of Program.Main (update check, log reset) called as Main calls them.
     /// </summary>
     public class StartTests : IDisposable

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Job 11: Ellelia-Update against the stand-in servers (CheckNewVersion answers updateid 2, the
+    /// Ellelia-Update against the stand-in servers (CheckNewVersion answers updateid 2, the
     /// FTP update folder holds ReleaseNotes.txt and Help/Update.txt, see stubs/servers.sh setup) with
     /// installed version 1. In-process the installed folder is tests/bin: the update's two text files
     /// are removed and the database is reset afterwards. Ellelia.exe itself is never started.

@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 8-9: the workout folder the main window stores (MP3PATH), then Workout.Generate as its
+    /// The workout folder the main window stores (MP3PATH), then Workout.Generate as its
     /// button runs it, against the stand-ins of stubs/servers (runner's queued workout 7: 2 minutes,
     /// song elements of 45-55 bpm, filled from the library, and 95-100 bpm, filled from the Superspeed
     /// pack). The packs are where the first start leaves them; vocals are fetched on demand by FTP.
