@@ -20,8 +20,8 @@ install() {
 }
 
 build() {
-    dotnet build "$ROOT/001_TaggOffline/src/Ellelia.csproj" -nologo -v q
-    dotnet build "$ROOT/002_AutoUpdate/Ellelia-Update.csproj" -nologo -v q
+    dotnet build "$ROOT/TaggOffline/src/Ellelia.csproj" -nologo -v q
+    dotnet build "$ROOT/AutoUpdate/Ellelia-Update.csproj" -nologo -v q
 }
 
 # Keys that exist on every Windows machine but not in a new Mono registry store: the Run key and
